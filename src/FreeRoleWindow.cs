@@ -1,0 +1,47 @@
+using System.Linq;
+using KBEngine;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class FreeRoleWindow : Window<IEnumerable<Role>>
+{
+    private List<Role> freeRoles;
+    public Image RoleImage;
+    public Image WindowImage;
+    /// <summary>
+    /// The list is copied so removing shown roles leaves the caller's collection untouched.
+    /// </summary>
+    protected override void SetContent(IEnumerable<Role> roles)
+    {
+        freeRoles = roles.ToList();
+    }
+    protected override void CloseRendering()
+    {
+        Sequence seq = DOTween.Sequence();
+        // Shrinks the window first; the base close runs only after the tween completes.
+        seq.Append(WindowImage.transform.DOScale(Vector3.zero, 0.25f).SetEase(Ease.InBack));
+        seq.OnComplete(() =>
+        {
+            base.CloseRendering();
+        });
+    }
+    public void OnOkButtonClick()
+    {
+        // Throws on an empty list. The removed role's icon is only shown when more roles remain;
+        // after the last one the window closes.
+        Role r = freeRoles.First();
+        freeRoles.Remove(r);
+        if (freeRoles.Count > 0)
+        {
+            RoleImage.sprite = r.resource.Icon;
+            RoleImage.transform.DOKill();
+            RoleImage.transform.DOScale(Vector3.one, 0.2f).
+            ChangeStartValue(Vector3.zero).SetEase(Ease.OutBack);
+        }
+        else
+            Close();
+    }
+
+}

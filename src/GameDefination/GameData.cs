@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+
+namespace GameDefination
+{
+    public static class GameData
+    {
+        
+        public static Dictionary<int, CardData> Item = new Dictionary<int, CardData>();
+
+        public static Dictionary<int, CardData> Spell = new Dictionary<int, CardData>();
+
+        public static Dictionary<int, RoleData> Role = new Dictionary<int, RoleData>();
+
+        public static Dictionary<int, CardUseCondition> ItemUseCondition = new Dictionary<int, CardUseCondition>();
+
+        public static Dictionary<int, CardUseCondition> SpellUseCondition = new Dictionary<int, CardUseCondition>();
+
+        
+        /// <summary>
+        /// Must run once only: Add throws on a duplicate tid, so a second call or repeated tids in
+        /// the JSON fail. Types other than 0 and 1 are silently dropped.
+        /// </summary>
+        public static void Init()
+        {
+            foreach (CardData i in GameDataMapper.Card)
+            {
+                switch (i.type)
+                {
+                    case 0:
+                        Item.Add(i.tid, i); break;
+                    case 1:
+                        Spell.Add(i.tid, i); break;
+                }
+            }
+
+            foreach (RoleData i in GameDataMapper.Role)
+            {
+                // Role tids are stored as strings in JSON and parsed here; a non-numeric tid
+                // throws FormatException.
+                Role.Add(int.Parse(i.tid), i);
+            }
+
+            foreach (CardUseCondition i in GameDataMapper.CardUseCondition)
+            {
+                switch (i.type)
+                {
+                    case 0:
+                        ItemUseCondition.Add(i.tid, i); break;
+                    case 1:
+                        SpellUseCondition.Add(i.tid, i); break;
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Returns null for resource types other than Item and Spell; throws when the id has no
+        /// entry.
+        /// </summary>
+        public static CardData GetCardData(KBEngine.GameResource resource)
+        {
+            CardData cardData = null;
+            switch (resource.type)
+            {
+                case KBEngine.GameResource.Type.Item:
+                    cardData = GameData.Item[resource.id];
+                    break;
+                case KBEngine.GameResource.Type.Spell:
+                    cardData = GameData.Spell[resource.id];
+                    break;
+            }
+
+            return cardData;
+        }
+
+        /// <summary>
+        /// The byte ctype follows the same 0 = item, 1 = spell convention that Init uses.
+        /// </summary>
+        public static CardData GetCardData(byte ctype, int cid)
+        {
+            CardData cardData = null;
+            switch (ctype)
+            {
+                case 0:
+                    cardData = GameData.Item[cid];
+                    break;
+                case 1:
+                    cardData = GameData.Spell[cid];
+                    break;
+            }
+
+            return cardData;
+        }
+    }
+}

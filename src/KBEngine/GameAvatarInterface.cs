@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+
+namespace KBEngine
+{
+    /// <summary>
+    /// Shared base for match avatars; owns the SpellBox and the event routing for spell use.
+    /// </summary>
+    public abstract class GameAvatarInterface : GameEntity
+    {
+		protected SpellBox _spell;
+
+		protected GameAvatarInterface()
+        {
+        }
+
+		public void OnUseSpell(byte key, UnityEngine.Vector3 position)
+		{
+			Event.fireOut ("UseSpell", this._spell, key, position);
+		}
+
+		protected internal void ReqCastSpell(Spell spell, string value)
+		{
+			cellCall ("reqCastSpell", spell.Key, value);
+		}
+
+		public void set_spellInfo(object old)
+		{
+			var spellInfo = getDefinedProperty ("spellInfo") as List<object>;
+
+			if (spellInfo != null)
+			{
+				// The SpellBox is rebuilt when none exists yet or the callback passes the same
+				// list object, and only then is it registered for "UseSpell".
+				if(this._spell == null || spellInfo == old)
+				{
+					this._spell = new SpellBox (spellInfo, this);
+					Event.registerOut ("UseSpell", this._spell, "UseSpell");
+				}
+			}
+		}
+
+		public override void onDestroy()
+		{
+			base.onDestroy ();
+			Event.deregisterOut (this._spell);
+		}
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using Assets.UltimateIsometricToolkit.Scripts.Core;
+using DG.Tweening;
+using LitJson;
+using UltimateIsometricToolkit.physics;
+using UnityEngine;
+
+namespace KBEngine
+{
+    public class Item_2 : ItemView
+    {
+        public Item_2()
+            : base()
+        {
+
+        }
+
+        protected override IsoColliderType ColliderType
+        {
+            get { return IsoColliderType.Box; }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            Throw();
+        }
+
+        private void Throw()
+        {
+            var temp = GetComponent<IsoTransform>().Position;
+            // Catches up for time passed since activation at 6 units per second; negative elapsed
+            // time is clamped to no offset.
+            iso.Position += Forward * Convert.ToSingle(Math.Max(0, (ServerTime.Tick - entity.ActiveTime) * 6));
+            // Then slides a further 6 units in 1 second at constant speed and destroys itself.
+            DOTween.To(
+                () => iso.Position,
+                x => iso.Position = x,
+                iso.Position + Forward * 6, 1).SetEase(Ease.Linear).OnComplete(() =>
+                {
+                    Destroy(gameObject);
+                });
+        }
+
+        private void OnIsoTriggerEnter(IsoCollider collider)
+        {
+            switch (collider.tag)
+            {
+                case "GameAvatar":
+                    var caster = collider.GetComponent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(caster))
+                    {
+                        entity.ReqTriggerEnter(caster);
+                    }
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using Assets.UltimateIsometricToolkit.Scripts.Core;
+using LitJson;
+using UltimateIsometricToolkit.physics;
+using UnityEngine;
+
+namespace KBEngine
+{
+    public class Item_5 : ItemView
+    {
+        public Item_5()
+            : base()
+        {
+
+        }
+
+        protected override IsoColliderType ColliderType
+        {
+            get { return IsoColliderType.Box; }
+        }
+
+        public override sbyte MoveCost
+        {
+            get { return 5; }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+        }
+
+        private void OnIsoTriggerEnter(IsoCollider collider)
+        {
+            switch (collider.tag)
+            {
+                case "GameAvatar":
+                    var caster = collider.GetComponent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(caster))
+                    {
+                        // Effect is shown before the request; the holder is ignored.
+                        Effect.Instance.CreateTriggerEffect(this.resource, transform.position);
+                        entity.ReqTriggerEnter(caster);
+                    }
+                    break;
+            }
+        }
+    }
+}
