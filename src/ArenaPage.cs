@@ -40,7 +40,7 @@ public class ArenaPage : LobbyPage {
     void Awake()
     {         
         KBEngine.Event.registerOut("set_arenaState", this, "SetArenaState");
-        KBEngine.Event.registerOut("OnAddMission", this, "OnAddMission");
+        KBEngine.Event.registerOut("AddMission", this, "OnAddMission");
         KBEngine.Event.registerOut("UpdateMission", this, "OnUpdateMission");
         KBEngine.Event.registerOut("OnMissionWindowClose", this, "OnMissionWindowClose");
     }        
@@ -86,7 +86,7 @@ public class ArenaPage : LobbyPage {
         SetMissionTip();
     }
 
-    void OnAddMission(byte id)
+    void OnAddMission(KBEngine.Mission mission)
     {
         SetMissionTip();
     }

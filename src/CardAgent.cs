@@ -56,7 +56,7 @@ public class CardAgent : MonoBehaviour
                     // Slots are 1-based while cardsTimestamp is 0-based.
                     int Slot = arg.slot - 1;
 
-                    double timeInterver = ServerTime.Tick - self.entity.cardsTimestamp[Slot];
+                    double timeInterver = ServerTime.Tick - (double)self.entity.cardsTimestamp[Slot];
 
                     // A card is ready once the ticks since its last use exceed its EpCost.
                     bool isCooldown = timeInterver > arg.Attribute.EpCost;

@@ -127,7 +127,7 @@ public class CardButton : MonoBehaviour {
 		}
 		
 		// Seconds since the slot was last used; slots are 1-based, hence the minus one.
-		double remainTime = (ServerTime.Tick - _avatar.cardsTimestamp [card.slot - 1]);
+		double remainTime = (ServerTime.Tick - (double)_avatar.cardsTimestamp [card.slot - 1]);
 		
 		double percentage = remainTime / card.Attribute.EpCost;
 		// The ready effects and sound run once, when the frame first turns on, not every frame.

@@ -11,8 +11,8 @@ public class CoinUnit : View<KBEngine.Coin>
     {
         get
         {
-            // Ore gets the lowest cost so pathing favours it most; plain coins cost -1.
-            return (entity.Type == KBEngine.CoinType.Ore) ? sbyte.MinValue : (sbyte)-1;
+            // The crown gets the lowest cost so pathing favours it most; plain coins cost -1.
+            return (entity.Type == KBEngine.Coin.EType.Crown) ? sbyte.MinValue : (sbyte)-1;
         }
     }
     protected override void Start()
@@ -21,7 +21,7 @@ public class CoinUnit : View<KBEngine.Coin>
         spriteRenderer = GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = resource.Sprite;
 
-        if (entity.Type == KBEngine.CoinType.Ore)
+        if (entity.Type == KBEngine.Coin.EType.Crown)
         {
             Animator a = gameObject.AddComponent<Animator>();
             a.runtimeAnimatorController = resource.Anim;

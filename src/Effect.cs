@@ -45,6 +45,23 @@ public class Effect : MonoBehaviour
         _whiteStartPool = new Pool(WhiteStartPrefab, this.transform);
         _audioPool = new Pool(AudioPrefab, this.transform);
 
+        KBEngine.Event.registerOut("ShowPrompt", this, "ShowPrompt");
+    }
+
+    private void OnDestroy()
+    {
+        KBEngine.Event.deregisterOut(this);
+    }
+
+    /// <summary>
+    /// Shows a prompt text fired by the windows, the shop and the tiles at the centre of the main
+    /// camera's view.
+    /// </summary>
+    private void ShowPrompt(string prompt)
+    {
+        var position = Camera.main != null ? Camera.main.transform.position : Vector3.zero;
+        position.z = 0;
+        CreatePrompt(prompt, position);
     }
 
     private GameObject getPrefab(string key)

@@ -102,7 +102,7 @@ public class ProductCardUI : ProductUI
                 // Only card-type requirements are checked against the player's cards; other
                 // requirement types are not checked here.
                 if (KBRequires.requireResource.type == GameResource.Type.Spell
-                    || KBRequires.requireResource.type == GameResource.Type.None)
+                    || KBRequires.requireResource.type == GameResource.Type.Item)
                 {
                     var KBCard = lobbyAvatar.Cards.Find(card => card.resource == KBRequires.requireResource);
                     if (KBCard == null || KBCard.amount < KBRequires.requireAmount)

@@ -9,6 +9,9 @@ public class RankUnit : MonoBehaviour, IPointerClickHandler, IPointerUpHandler, 
 	public Image UserIcon;
 	public Text RankText;
 	public Text NameText;
+	/// <summary>
+	/// RankingPage parses this text to sort the ranking, so it must hold an integer.
+	/// </summary>
 	public Text ScoreText;
 	public Text LevelText;
 

@@ -1,9 +1,26 @@
+global using Rarity = GameDefination.GameData.Rarity;
 using System.Collections.Generic;
 
 namespace GameDefination
 {
     public static class GameData
     {
+        /// <summary>
+        /// A card's grade, the byte CardData.rarity: White, Blue, Purple and Gold, also named
+        /// Normal, Rare and SuperRare by the card window. None is for the non-card types.
+        /// </summary>
+        public enum Rarity : byte
+        {
+            None = 0,
+            White = 1,
+            Blue = 2,
+            Purple = 3,
+            Gold = 4,
+
+            Normal = White,
+            Rare = Blue,
+            SuperRare = Purple,
+        }
         
         public static Dictionary<int, CardData> Item = new Dictionary<int, CardData>();
 

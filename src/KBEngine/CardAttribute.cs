@@ -22,7 +22,7 @@ namespace KBEngine
 			DelayActive = string.IsNullOrEmpty (cardData.delayActive) ? 0 : float.Parse (cardData.delayActive);
 			Radius = string.IsNullOrEmpty (cardData.radius) ? 0 : float.Parse (cardData.radius);
 			Range = string.IsNullOrEmpty (cardData.range) ? 0 : float.Parse (cardData.range);
-            switch (cardData.rarity)
+            switch ((GameDefination.GameData.Rarity)cardData.rarity)
             {
                 case GameDefination.GameData.Rarity.Blue:
                    

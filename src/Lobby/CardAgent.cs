@@ -17,7 +17,7 @@ namespace Lobby
         /// <param name="targetSlot">替换的UI</param>
         /// <param name="slotIndex">替换的下标</param>
         /// <param name="Normalization">回归原始</param>
-        public void CarryCard(CardUI card, CardUI targetSlot, byte slotIndex, System.Action Normalization)
+        public void CarryCard(CardUI card, CardUI targetSlot, byte slotIndex, System.Action Normalization = null)
         {
             // The agent is a flying copy of the card; it is shown only while moving.
             gameObject.SetActive(true);
@@ -29,10 +29,10 @@ namespace Lobby
             {
                 gameObject.SetActive(false);
                 // Fills the target slot and sets the card's slot index only when the move ends,
-                // then calls Normalization.
+                // then calls Normalization when one is given.
                 targetSlot.SetCard(_card);
                 _card.slot = slotIndex;
-                Normalization();
+                if (Normalization != null) Normalization();
             });
             // The punch on the target slot plays after the card lands.
             seq.Append(targetSlot.transform.DOPunchScale(new Vector3(0.1F, 0.1F), 0.3F, 10));

@@ -1,0 +1,27 @@
+// Stand-in for Unity's PlayerPrefs: kept in memory for the process (Engine.Reset clears it); only the members the game's scripts call.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        private static T Get<T>(string key, T defaultValue)
+        {
+            object value;
+            return values.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
+        }
+
+        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
+        public static void SetString(string key, string value) { values[key] = value ?? ""; }
+        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
+        public static void SetInt(string key, int value) { values[key] = value; }
+        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
+        public static void SetFloat(string key, float value) { values[key] = value; }
+        public static bool HasKey(string key) { return values.ContainsKey(key); }
+        public static void DeleteKey(string key) { values.Remove(key); }
+        public static void DeleteAll() { values.Clear(); }
+        public static void Save() { }
+    }
+}
