@@ -67,7 +67,7 @@ public class BoardManager : MonoBehaviour
         {
             // ElementAtOrDefault keeps out-of-range or missing coordinates from throwing; such
             // updates are dropped.
-            if (tiles.ElementAtOrDefault(x).ElementAtOrDefault(y) != null)
+            if (tiles.ElementAtOrDefault(x)?.ElementAtOrDefault(y) != null)
             {
                 tiles[x][y].value = LitJson.JsonMapper.ToObject<LitJson.JsonData>((value as string));
             }

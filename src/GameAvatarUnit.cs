@@ -138,11 +138,6 @@ public class GameAvatarUnit : View<KBEngine.GameAvatar>
         }
     }
 
-    private void Awake()
-    {
-        KBEngine.Event.registerOut("OnGameStart", this, "OnGameStart");
-    }
-
     private void OnApplicationFocus(bool hasFocus)
     {
         if (hasFocus)
@@ -172,7 +167,9 @@ public class GameAvatarUnit : View<KBEngine.GameAvatar>
         animator.runtimeAnimatorController = resource.Anim;
         HasCrown = entity.hasTreasure;
 
-        // Avatars spawned after the start event never receive it, so it is run here.
+        // Avatars spawned after the start event never receive it, so it is run here; registering
+        // only now keeps a start event delivered before Start from running it twice.
+        KBEngine.Event.registerOut("OnGameStart", this, "OnGameStart");
         if (GameManager.IsGameStart)
             OnGameStart();
     }

@@ -140,7 +140,7 @@ public class PopUpManager : MonoBehaviour
 		if (rewards.Count > 0)
 		{
 			if (!IsMainWindowDead)
-				if (mainWindow is Window<ProductUI> || mainWindow is Window<ProductRoleUI>)
+				if (mainWindow is Window<ProductUI> || mainWindow is Window<ProductRoleUI> || mainWindow is Window<ProductCardUI>)
 					mainWindow.EndClose();
 
 			HideOpenHandle(() => { ShowWindow<RewardWindow, Reward[]>(rewards.ToArray()); });

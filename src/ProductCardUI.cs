@@ -70,9 +70,10 @@ public class ProductCardUI : ProductUI
             if (purchaseType == ShopAvatar.ShopType.BuyCard)
             {
                 this.priceText.gameObject.SetActive(true);
-                // For coin purchases the shown price is the Coin requirement; FirstOrDefault
-                // assumes such a requirement exists.
+                // For coin purchases the shown and checked price is the Coin requirement;
+                // FirstOrDefault assumes such a requirement exists.
                 var result = shopItem.requires.FirstOrDefault<ShopItem.Require>(r => r.requireResource.type == GameResource.Type.Coin).requireAmount;
+                this.coinPrice = result;
                 this.priceText.text = result.ToString();
             }
             else

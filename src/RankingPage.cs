@@ -49,12 +49,13 @@ public class RankingPage : LobbyPage
 
     void DestroyUnits()
     {
-        // Destroy is deferred to the end of the frame, so the old units are still children when
-        // OrderUnitsSibling runs in the same call.
+        // Destroy is deferred to the end of the frame, so the old units are detached to keep them
+        // out of OrderUnitsSibling in the same call.
         foreach(Transform ts in unitParent)
         {
             Destroy(ts.gameObject);
         }
+        unitParent.DetachChildren();
     }
 
     void InstantiateUnits( JsonData[] jsonData)

@@ -52,10 +52,15 @@ public abstract class MatchTest : GameTest
         return (GameAvatar)Server.Create("GameAvatar", properties, player, position);
     }
 
-    protected static Item Item(byte tid, Vector3 position, GameAvatar holder, string value = "{}", byte front = 0)
+    protected static Item Item(byte tid, Vector3 position, GameAvatar holder, string value = "{}", byte front = 0, params (string name, object value)[] changes)
     {
-        return (Item)Server.Create("Item", new Dictionary<string, object> { { "tid", tid }, { "front", front }, { "ActiveTime", 0.0 },
-            { "GameAvatarId", holder.id }, { "level", (byte)1 }, { "value", value }, { "enableTime", 0.0 } }, false, position);
+        var properties = new Dictionary<string, object> { { "tid", tid }, { "front", front }, { "ActiveTime", 0.0 },
+            { "GameAvatarId", holder.id }, { "level", (byte)1 }, { "value", value }, { "enableTime", 0.0 } };
+        foreach (var change in changes)
+        {
+            properties[change.name] = change.value;
+        }
+        return (Item)Server.Create("Item", properties, false, position);
     }
 
     protected static Coin Crown(Vector3 position)
@@ -78,7 +83,11 @@ public abstract class MatchTest : GameTest
         Put<GameTimer>();
         Put<RankContainer>();
         Put<OpennigAnimation>();
-        Put<AvatarController>().enabled = false;
+        // Disabled in the scene: it wakes (and registers) but is not enabled until the game starts.
+        var controller = new GameObject("AvatarController");
+        controller.SetActive(false);
+        controller.AddComponent<AvatarController>().enabled = false;
+        controller.SetActive(true);
         var manager = Put<GameManager>();
         Frames(2);
         return manager;

@@ -42,9 +42,8 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            // Each end-time state overwrites the field with its own end, even if that is earlier
-            // than the current one.
-            container.DashTime = EndTime;
+            // Each end-time state keeps the later of its own end and the current one.
+            container.DashTime = System.Math.Max(container.DashTime, EndTime);
         }
         public override void Disable()
         {
@@ -64,8 +63,8 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            // Shares InUseableTime with State_9. Whichever was enabled last owns the field.
-            container.InUseableTime = EndTime;
+            // Shares InUseableTime with State_9. Whichever ends later owns the field.
+            container.InUseableTime = System.Math.Max(container.InUseableTime, EndTime);
         }
         public override void Disable()
         {
@@ -84,7 +83,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.InkTime = EndTime;
+            container.InkTime = System.Math.Max(container.InkTime, EndTime);
         }
         public override void Disable()
         {
@@ -213,7 +212,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.InvisibleTime = EndTime;
+            container.InvisibleTime = System.Math.Max(container.InvisibleTime, EndTime);
         }
         public override void Disable()
         {
@@ -232,7 +231,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.ReverseTime = EndTime;
+            container.ReverseTime = System.Math.Max(container.ReverseTime, EndTime);
         }
         public override void Disable()
         {
@@ -251,7 +250,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.CastingTime = EndTime;
+            container.CastingTime = System.Math.Max(container.CastingTime, EndTime);
         }
         public override void Disable()
         {
@@ -270,7 +269,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.InTurnableTime = EndTime;
+            container.InTurnableTime = System.Math.Max(container.InTurnableTime, EndTime);
         }
         public override void Disable()
         {
@@ -289,7 +288,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.ImmunityTime = EndTime;
+            container.ImmunityTime = System.Math.Max(container.ImmunityTime, EndTime);
         }
         public override void Disable()
         {
@@ -308,7 +307,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.InMoveableTime = EndTime;
+            container.InMoveableTime = System.Math.Max(container.InMoveableTime, EndTime);
         }
         public override void Disable()
         {
@@ -327,7 +326,7 @@ namespace KBEngine
         public override void Enable()
         {
             base.Enable();
-            container.InUseableTime = EndTime;
+            container.InUseableTime = System.Math.Max(container.InUseableTime, EndTime);
         }
         public override void Disable()
         {

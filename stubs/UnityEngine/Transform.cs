@@ -80,6 +80,14 @@ namespace UnityEngine
             }
         }
 
+        public void DetachChildren()
+        {
+            foreach (var child in children.ToList())
+            {
+                child.SetParent(null, true);
+            }
+        }
+
         public bool IsChildOf(Transform p)
         {
             for (var t = this; t != null; t = t.parentTransform)
