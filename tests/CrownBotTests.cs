@@ -71,7 +71,7 @@ public class CrownBotTests : MatchTest
     }
 
     [Fact]
-    public void TheCrownShowsOnItsCarrierWithAMarkerForOthersAndSwitchesTheCards()
+    public void TheCrownShowsOnItsCarrierWithAMarkerForOthers()
     {
         var bar = Bar();
         var me = Avatar(bar, new Vector3(1, 0, 1), player: true);
