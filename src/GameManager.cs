@@ -44,9 +44,16 @@ public class GameManager : MonoBehaviour
         gamebar = (KBEngineApp.app.player() as GameAvatar).Gamebar;
         FindObjectOfType<BoardManager>().Initialization(gamebar);
         FindObjectOfType<GameTimer>().SetGameStartTime(gamebar.StartTime);
-        // Entities made before this scene, the player's own avatar among them, get their views now.
+        // Entities made before this scene, the player's own avatar among them, get their views now;
+        // their states were added before anyone here could enable them, so each box is made anew.
         foreach (Entity entity in KBEngineApp.app.entities.Values.ToList())
         {
+            var avatar = entity as GameAvatar;
+            if (avatar != null)
+            {
+                avatar.stateBox = null;
+                avatar.set_state(null);
+            }
             onEnterWorld(entity);
         }
     }

@@ -18,6 +18,8 @@ public class StateTests : MatchTest
         var bar = Bar(8, 8);
         var me = Avatar(bar, new Vector3(1, 0, 1), player: true, changes: new (string, object)[] {
             ("state", states.Cast<object>().ToList()), ("controlState", (byte)GameAvatar.ControlState.Walking) });
+        // As in a match, the player's avatar and its states come before the GameBar scene.
+        Frames(2);
         PutMatchScene();
         // The avatar prefab's body is the avatar's own.
         Engine.SetField(me.View, "rigid", me.View.GetComponent<UltimateIsometricToolkit.physics.IsoRigidbody>());
