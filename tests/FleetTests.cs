@@ -18,7 +18,7 @@ public class FleetTests : GameTest
 
     static string Text(Component owner, string field)
     {
-        return ((Text)ShopTests.Field(owner, field)).text;
+        return ((Text)Field<object>(owner, field)).text;
     }
 
     static void Click(IPointerClickHandler target)
@@ -105,10 +105,10 @@ public class FleetTests : GameTest
         CooldownPopUps();
         Click(Put<FreeFleetUI>());
         var window = Cooldown();
-        var adButton = (Button)ShopTests.Field(window, "adButton");
+        var adButton = (Button)Field<object>(window, "adButton");
         Assert.Equal(("免費商船", "x4", "1小時1分鐘", "觀看廣告免費加速30分鐘!"),
             (Text(window, "fleetName"), Text(window, "totalCard"), Text(window, "timeText"), Text(window, "hintText")));
-        Assert.False(((Text)ShopTests.Field(window, "bottomRarity2Card")).gameObject.activeInHierarchy);
+        Assert.False(((Text)Field<object>(window, "bottomRarity2Card")).gameObject.activeInHierarchy);
         Assert.True(adButton.gameObject.activeSelf);
 
         window.ShowAdervertise();
@@ -132,7 +132,7 @@ public class FleetTests : GameTest
         CooldownPopUps();
         Click(Put<ExpeditionaryFleetUI>());
         var window = Cooldown();
-        var super = (Text)ShopTests.Field(window, "bottomRarity3Card");
+        var super = (Text)Field<object>(window, "bottomRarity3Card");
         Assert.Equal(("小型商船", "x30", "x3", "1小時1分鐘"),
             (Text(window, "fleetName"), Text(window, "totalCard"), Text(window, "bottomRarity2Card"), Text(window, "timeText")));
         Assert.True(super.transform.parent.parent.gameObject.activeInHierarchy);
@@ -145,7 +145,7 @@ public class FleetTests : GameTest
         ServerTime.SetTime(ServerTime.Tick + 3691);
         Engine.Run(1.1f);
         Assert.Equal(("對戰中累計5分可兌換箱子!", "0/3"), (Text(window, "hintText"), Text(window, "timeText")));
-        Assert.False(((Button)ShopTests.Field(window, "adButton")).gameObject.activeSelf);
+        Assert.False(((Button)Field<object>(window, "adButton")).gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 }

@@ -47,11 +47,6 @@ public class FriendsTests : GameTest
         Frames();
     }
 
-    static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
     FBProfileWindow Profile()
     {
         return popUps.GetComponentInChildren<FBProfileWindow>();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameDefination;
 using KBEngine;
 using UnityEngine;
@@ -43,6 +44,20 @@ public abstract class GameTest : IDisposable
         {
             Engine.Frame();
         }
+    }
+
+    /// <summary>What a scene object holds in a field, whatever its access, on its type or a base type.</summary>
+    protected internal static T Field<T>(object target, string name)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            if (field != null)
+            {
+                return (T)field.GetValue(target);
+            }
+        }
+        throw new MissingFieldException(target.GetType().FullName, name);
     }
 
     /// <summary>The calls the client sent to the server under this method name.</summary>

@@ -9,19 +9,6 @@ using Xunit;
 
 public class MatchTests : MatchTest
 {
-    private static object Get(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
-            if (info != null)
-            {
-                return info.GetValue(target);
-            }
-        }
-        return null;
-    }
-
     [Fact]
     public void EnteringAMatchLoadsTheMapBuildsTheBoardAndStartsAtStartTime()
     {
@@ -60,7 +47,7 @@ public class MatchTests : MatchTest
         Assert.Equal(new[] { me, bot }, Object.FindObjectOfType<RankContainer>().ranks.Select(r => r.avatar));
         ServerTime.SetTime(Start + 4.5);
         Frames(1);
-        Assert.Equal("2:00", ((Text)Get(Object.FindObjectOfType<GameTimer>(), "timeText")).text);
+        Assert.Equal("2:00", ((Text)Field<object>(Object.FindObjectOfType<GameTimer>(), "timeText")).text);
         Assert.False(GameManager.IsGameStart);
         Assert.False(Object.FindObjectOfType<AvatarController>().enabled);
         Assert.Empty(bot.View.GetComponents<BotMoveBehavior>());
@@ -70,7 +57,7 @@ public class MatchTests : MatchTest
         Assert.True(GameManager.IsGameStart);
         Assert.True(Object.FindObjectOfType<AvatarController>().enabled);
         Assert.Single(bot.View.GetComponents<BotMoveBehavior>());
-        Assert.Equal(0.1f, (float)Get(bot.View.GetComponents<CardAgent>().Single(), "actionDelayMin"), 3);
+        Assert.Equal(0.1f, (float)Field<object>(bot.View.GetComponents<CardAgent>().Single(), "actionDelayMin"), 3);
         Assert.Empty(me.View.GetComponents<BotMoveBehavior>());
         var opening = Object.FindObjectOfType<OpennigAnimation>();
         Engine.Run(0.2f);
@@ -202,8 +189,8 @@ public class MatchTests : MatchTest
         Engine.SetField(card, "avatarController", controller);
         Engine.SetField(card, "index", 0);
         button.SetActive(true);
-        ((UnityEngine.Events.UnityEvent)Get(controller, "SwitchToCard")).AddListener(card.SetCardIcon);
-        ((UnityEngine.Events.UnityEvent)Get(controller, "SwitchToEmoji")).AddListener(card.SetEmojiIcon);
+        ((UnityEngine.Events.UnityEvent)Field<object>(controller, "SwitchToCard")).AddListener(card.SetCardIcon);
+        ((UnityEngine.Events.UnityEvent)Field<object>(controller, "SwitchToEmoji")).AddListener(card.SetEmojiIcon);
         return card;
     }
 
@@ -214,7 +201,7 @@ public class MatchTests : MatchTest
         var controller = Object.FindObjectOfType<AvatarController>();
         var button = Button(controller);
         Frames(2);
-        var timeText = (Text)Get(button, "timeText");
+        var timeText = (Text)Field<object>(button, "timeText");
         Assert.Equal("3", timeText.text);
         button.OnPointerClick();
         Assert.Empty(Calls("reqUseCard"));
@@ -222,13 +209,13 @@ public class MatchTests : MatchTest
         ServerTime.SetTime(ServerTime.Tick + 3);
         Frames(1);
         Assert.False(timeText.gameObject.activeSelf);
-        Assert.True(((GameObject)Get(button, "frameSprite")).activeSelf);
+        Assert.True(((GameObject)Field<object>(button, "frameSprite")).activeSelf);
         button.OnPointerClick();
         Assert.Equal(new object[] { (byte)2, new Vector3(1, 0, 1), (byte)0 }, Calls("reqUseCard").Single().Args);
 
         Server.SetProperty(me, "hasTreasure", (byte)1);
         Frames(2);
-        Assert.Same(me.defCards[0].resource.Icon, ((Image)Get(button, "icon")).sprite);
+        Assert.Same(me.defCards[0].resource.Icon, ((Image)Field<object>(button, "icon")).sprite);
         button.OnPointerClick();
         Assert.Equal((byte)1, Calls("reqUseCard").Last().Args[0]);
 
@@ -250,7 +237,7 @@ public class MatchTests : MatchTest
         Frames(2);
         controller.SwitchButtonMode();
         Assert.Equal(AvatarController.Mode.Emoji, controller.ButtonMode);
-        Assert.Same(me.View.resource.Load<Sprite>("emoji/0"), ((Image)Get(button, "icon")).sprite);
+        Assert.Same(me.View.resource.Load<Sprite>("emoji/0"), ((Image)Field<object>(button, "icon")).sprite);
         button.OnPointerClick();
         Assert.Equal(new object[] { (byte)0 }, Calls("reqEmoji").Single().Args);
         Assert.Equal(AvatarController.Mode.Card, controller.ButtonMode);
@@ -258,7 +245,7 @@ public class MatchTests : MatchTest
 
         Server.Call(other, "OnEmoji", (byte)3);
         Frames(1);
-        var emoji = (Image)Get(other.View, "emoji");
+        var emoji = (Image)Field<object>(other.View, "emoji");
         Assert.Same(other.View.resource.Load<Sprite>("emoji/3"), emoji.sprite);
         Engine.Run(0.3f);
         Assert.Equal(Vector3.one, emoji.transform.parent.localScale);
@@ -273,8 +260,8 @@ public class MatchTests : MatchTest
     {
         var me = Started(new Vector3(1, 0, 1), ("controlState", (byte)GameAvatar.ControlState.Walking));
         var timer = Object.FindObjectOfType<GameTimer>();
-        var timeText = (Text)Get(timer, "timeText");
-        var timeInfo = (Text)Get(timer, "timeInfo");
+        var timeText = (Text)Field<object>(timer, "timeText");
+        var timeInfo = (Text)Field<object>(timer, "timeInfo");
         ServerTime.SetTime(Start + 0.5);
         Frames(1);
         Assert.Equal("1:59", timeText.text);
@@ -320,12 +307,12 @@ public class MatchTests : MatchTest
             + "\"reward\":[{\"type\":0,\"id\":1,\"amount\":50}]}");
         Frames(1);
         Assert.True(panel.activeSelf);
-        Assert.Equal("me", ((Text)Get(icons[0], "nameText")).text);
-        Assert.Equal("LV 5", ((Text)Get(icons[1], "levelText")).text);
+        Assert.Equal("me", ((Text)Field<object>(icons[0], "nameText")).text);
+        Assert.Equal("LV 5", ((Text)Field<object>(icons[1], "levelText")).text);
         Assert.False(icons[2].gameObject.activeSelf);
         Engine.Run(3f);
-        Assert.Equal("12", ((Text)Get(icons[0], "scoreText")).text);
-        Assert.Equal(0.5f, ((Image)Get(icons[0], "scoreFill")).fillAmount, 2);
+        Assert.Equal("12", ((Text)Field<object>(icons[0], "scoreText")).text);
+        Assert.Equal(0.5f, ((Image)Field<object>(icons[0], "scoreFill")).fillAmount, 2);
         Assert.Equal("x50", score.rewards[0].amount.text);
         Assert.False(score.rewards[1].gameObject.activeSelf);
 

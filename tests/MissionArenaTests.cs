@@ -18,11 +18,6 @@ public class MissionArenaTests : GameTest
         }
     }
 
-    static T FieldOf<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
-    }
-
     static Dictionary<string, object> Mission(byte id, KBEngine.Mission.MissionType type, byte amount, byte frequency, string info = "")
     {
         return new Dictionary<string, object>
@@ -149,12 +144,12 @@ public class MissionArenaTests : GameTest
         Server.Call(avatar, "OnAddMission", Mission(1, KBEngine.Mission.MissionType.Daily, 0, 2));
         Frames();
         Assert.True(page.missionTip.gameObject.activeSelf);
-        Assert.Same(FieldOf<Sprite>(page, "ExclamationMark"), page.missionTip.sprite);
-        Assert.NotSame(FieldOf<Sprite>(page, "ExclamationMark"), FieldOf<Sprite>(page, "QuestionMark"));
+        Assert.Same(Field<Sprite>(page, "ExclamationMark"), page.missionTip.sprite);
+        Assert.NotSame(Field<Sprite>(page, "ExclamationMark"), Field<Sprite>(page, "QuestionMark"));
 
         Server.Call(avatar, "OnUpdateMissionAmount", (byte)1, (byte)2);
         Frames();
-        Assert.Same(FieldOf<Sprite>(page, "QuestionMark"), page.missionTip.sprite);
+        Assert.Same(Field<Sprite>(page, "QuestionMark"), page.missionTip.sprite);
 
         var window = PutMissionWindow();
         window.Open(avatar.missions.ToArray());
@@ -179,8 +174,8 @@ public class MissionArenaTests : GameTest
         page.ArenaButton.gameObject.AddComponent<Animator>();
         Frames();
         var image = page.ArenaButton.GetComponent<Image>();
-        Assert.NotSame(FieldOf<Sprite>(page, "stanbySprite"), FieldOf<Sprite>(page, "cancelSprite"));
-        Assert.Same(FieldOf<Sprite>(page, "stanbySprite"), image.sprite);
+        Assert.NotSame(Field<Sprite>(page, "stanbySprite"), Field<Sprite>(page, "cancelSprite"));
+        Assert.Same(Field<Sprite>(page, "stanbySprite"), image.sprite);
 
         page.OnClickArenaButton();
         Assert.Same(page.JoinArenaSound, audio.clip);
@@ -189,8 +184,8 @@ public class MissionArenaTests : GameTest
 
         Server.SetProperty(avatar, "arenaState", (byte)ArenaAvatar.State.Standby);
         Frames();
-        Assert.Same(FieldOf<Sprite>(page, "cancelSprite"), image.sprite);
-        Assert.Same(FieldOf<Sprite>(page, "cancelPressSprite"), page.ArenaButton.spriteState.pressedSprite);
+        Assert.Same(Field<Sprite>(page, "cancelSprite"), image.sprite);
+        Assert.Same(Field<Sprite>(page, "cancelPressSprite"), page.ArenaButton.spriteState.pressedSprite);
 
         page.OnClickArenaButton();
         Assert.Same(page.LeaveArenaSound, audio.clip);
@@ -198,8 +193,8 @@ public class MissionArenaTests : GameTest
 
         Server.SetProperty(avatar, "arenaState", (byte)ArenaAvatar.State.Nothing);
         Frames();
-        Assert.Same(FieldOf<Sprite>(page, "stanbySprite"), image.sprite);
-        Assert.Same(FieldOf<Sprite>(page, "stanbyPressSprite"), page.ArenaButton.spriteState.pressedSprite);
+        Assert.Same(Field<Sprite>(page, "stanbySprite"), image.sprite);
+        Assert.Same(Field<Sprite>(page, "stanbyPressSprite"), page.ArenaButton.spriteState.pressedSprite);
         Assert.Empty(Engine.Errors);
     }
 

@@ -18,11 +18,6 @@ public class NavigationTests : GameTest
         protected override void PageLeave() { Noted.Add("leave"); }
     }
 
-    static T FieldOf<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
-    }
-
     static PointerEventData Pointer(float pressX, float x, float deltaX, float deltaY = 0)
     {
         return new PointerEventData(null) { pressPosition = new Vector2(pressX, 0), position = new Vector2(x, deltaY), delta = new Vector2(deltaX, deltaY) };
@@ -139,9 +134,9 @@ public class NavigationTests : GameTest
         Engine.SetField(brake, "height", 200f);
         Engine.SetField(brake, "LeftAttributes", new[] { left.rectTransform });
         Engine.SetField(brake, "RightAttributes", new[] { right.rectTransform });
-        var upper = FieldOf<RectTransform>(brake, "UpperPanel");
-        var bottom = FieldOf<RectTransform>(brake, "BottomPanel");
-        var scrollRect = FieldOf<ScrollRect>(brake, "scrollRect");
+        var upper = Field<RectTransform>(brake, "UpperPanel");
+        var bottom = Field<RectTransform>(brake, "BottomPanel");
+        var scrollRect = Field<ScrollRect>(brake, "scrollRect");
         scrollRect.onValueChanged.AddListener(brake.ValueChangeHandle);
         go.SetActive(true);
         float upperBase = upper.offsetMin.y, bottomBase = bottom.offsetMax.y;
@@ -153,7 +148,7 @@ public class NavigationTests : GameTest
         Assert.Equal(-200f, left.rectTransform.anchoredPosition.x, 3);
         Assert.Equal(200f, right.rectTransform.anchoredPosition.x, 3);
         Assert.Equal(0.25f, left.color.a, 3);
-        Assert.Equal(0.75f, FieldOf<Image>(brake, "SmallImage").color.a, 3);
+        Assert.Equal(0.75f, Field<Image>(brake, "SmallImage").color.a, 3);
 
         brake.Reset();
         Engine.Run(0.6f);
@@ -167,7 +162,7 @@ public class NavigationTests : GameTest
     {
         var tip = Put<TipUI>();
         Frames();
-        var text = FieldOf<Text>(tip, "tipText");
+        var text = Field<Text>(tip, "tipText");
         var seen = new List<string> { text.text };
         for (int i = 0; i < 7; i++)
         {

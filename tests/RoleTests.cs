@@ -10,11 +10,6 @@ using Xunit;
 
 public class RoleTests : GameTest
 {
-    static T FieldOf<T>(Component c, string field)
-    {
-        return (T)c.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c);
-    }
-
     /// <summary>The lobby's main camera with its blur, and the effect pool the windows play sounds through.</summary>
     static void LobbyScene()
     {
@@ -31,19 +26,19 @@ public class RoleTests : GameTest
         var ui = Put<RoleUI>();
         Frames();
 
-        Assert.Equal("跑者", FieldOf<Text>(ui, "nameText").text);
-        Assert.Equal("M", FieldOf<Text>(ui, "sizeText").text);
-        Assert.Equal("3.5", FieldOf<Text>(ui, "speedText").text);
-        Assert.Equal("1.5", FieldOf<Text>(ui, "toughnessText").text);
-        Assert.Equal("6", FieldOf<Text>(ui, "cooldownText").text);
+        Assert.Equal("跑者", Field<Text>(ui, "nameText").text);
+        Assert.Equal("M", Field<Text>(ui, "sizeText").text);
+        Assert.Equal("3.5", Field<Text>(ui, "speedText").text);
+        Assert.Equal("1.5", Field<Text>(ui, "toughnessText").text);
+        Assert.Equal("6", Field<Text>(ui, "cooldownText").text);
 
         Server.SetProperty(avatar, "mainRole", (byte)3);
         Frames();
-        Assert.Equal("小個子", FieldOf<Text>(ui, "nameText").text);
-        Assert.Equal("S", FieldOf<Text>(ui, "sizeText").text);
-        Assert.Equal("4", FieldOf<Text>(ui, "speedText").text);
-        Assert.Equal("7", FieldOf<Text>(ui, "cooldownText").text);
-        Assert.Same(new GameResource(GameResource.Type.Role, 3).Icon, FieldOf<Image>(ui, "imageIcon").sprite);
+        Assert.Equal("小個子", Field<Text>(ui, "nameText").text);
+        Assert.Equal("S", Field<Text>(ui, "sizeText").text);
+        Assert.Equal("4", Field<Text>(ui, "speedText").text);
+        Assert.Equal("7", Field<Text>(ui, "cooldownText").text);
+        Assert.Same(new GameResource(GameResource.Type.Role, 3).Icon, Field<Image>(ui, "imageIcon").sprite);
         Assert.Empty(Engine.Errors);
     }
 
@@ -61,7 +56,7 @@ public class RoleTests : GameTest
             return s;
         }).ToArray();
         Engine.SetField(window, "RoleSelections", selections);
-        FieldOf<HorizontalScrollSnap>(window, "RoleScrollSnap").OnSelectionChangeEndEvent.AddListener(window.OnSelectionChange);
+        Field<HorizontalScrollSnap>(window, "RoleScrollSnap").OnSelectionChangeEndEvent.AddListener(window.OnSelectionChange);
         go.SetActive(true);
         Frames();
         return window;
@@ -74,34 +69,34 @@ public class RoleTests : GameTest
         GameData.Spell[7].epCost = "lv*2+3";
         var avatar = LobbyPlayer(("freeRoles", new List<object> { (byte)3 }));
         var window = PutRoleWindow();
-        var snap = FieldOf<HorizontalScrollSnap>(window, "RoleScrollSnap");
+        var snap = Field<HorizontalScrollSnap>(window, "RoleScrollSnap");
 
         var order = Enumerable.Range(0, snap.transform.childCount).Select(i => snap.transform.GetChild(i).GetComponent<RoleSelection>().roleId);
         Assert.Equal(new byte[] { 3, 1, 4, 2 }, order);
 
         // Start goes to the main role.
         Assert.Equal(1, snap.CurrentPage);
-        Assert.Equal("跑者", FieldOf<Text>(window, "nameText").text);
-        Assert.Equal("3.5", FieldOf<Text>(window, "speedText").text);
-        Assert.Equal("6", FieldOf<Text>(window, "cooldownText").text);
-        Assert.Equal("閃現", FieldOf<Text>(window, "skillNameText").text);
-        Assert.Equal("已擁有", FieldOf<Text>(window, "freeText").text);
-        Assert.False(FieldOf<Image>(window, "freeImage").gameObject.activeSelf);
+        Assert.Equal("跑者", Field<Text>(window, "nameText").text);
+        Assert.Equal("3.5", Field<Text>(window, "speedText").text);
+        Assert.Equal("6", Field<Text>(window, "cooldownText").text);
+        Assert.Equal("閃現", Field<Text>(window, "skillNameText").text);
+        Assert.Equal("已擁有", Field<Text>(window, "freeText").text);
+        Assert.False(Field<Image>(window, "freeImage").gameObject.activeSelf);
 
         snap.GoToScreen(0);
-        Assert.Equal("小個子", FieldOf<Text>(window, "nameText").text);
-        Assert.Equal("5", FieldOf<Text>(window, "cooldownText").text);
-        Assert.Equal("未擁有", FieldOf<Text>(window, "freeText").text);
-        Assert.True(FieldOf<Image>(window, "freeImage").gameObject.activeSelf);
-        Assert.True(FieldOf<Button>(window, "goButton").gameObject.activeSelf);
+        Assert.Equal("小個子", Field<Text>(window, "nameText").text);
+        Assert.Equal("5", Field<Text>(window, "cooldownText").text);
+        Assert.Equal("未擁有", Field<Text>(window, "freeText").text);
+        Assert.True(Field<Image>(window, "freeImage").gameObject.activeSelf);
+        Assert.True(Field<Button>(window, "goButton").gameObject.activeSelf);
 
         snap.GoToScreen(2);
-        Assert.Equal("工匠", FieldOf<Text>(window, "nameText").text);
-        Assert.Equal("??", FieldOf<Text>(window, "speedText").text);
-        Assert.Equal("??", FieldOf<Text>(window, "toughnessText").text);
-        Assert.Equal("??", FieldOf<Text>(window, "cooldownText").text);
-        Assert.Equal("解鎖後開放", FieldOf<Text>(window, "skillInfoText").text);
-        Assert.False(FieldOf<Button>(window, "goButton").gameObject.activeSelf);
+        Assert.Equal("工匠", Field<Text>(window, "nameText").text);
+        Assert.Equal("??", Field<Text>(window, "speedText").text);
+        Assert.Equal("??", Field<Text>(window, "toughnessText").text);
+        Assert.Equal("??", Field<Text>(window, "cooldownText").text);
+        Assert.Equal("解鎖後開放", Field<Text>(window, "skillInfoText").text);
+        Assert.False(Field<Button>(window, "goButton").gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
@@ -110,7 +105,7 @@ public class RoleTests : GameTest
     {
         LobbyPlayer(("freeRoles", new List<object> { (byte)3 }));
         var window = PutRoleWindow();
-        var snap = FieldOf<HorizontalScrollSnap>(window, "RoleScrollSnap");
+        var snap = Field<HorizontalScrollSnap>(window, "RoleScrollSnap");
 
         snap.GoToScreen(3);
         window.OnUseRole();

@@ -136,9 +136,9 @@ public class ShopTests : GameTest
 
         popUps.ShowCardBuyWindow(slot);
         var window = Open<CardBuyWindow>();
-        Assert.Equal("20", ((Text)Field(window, "priceText")).text);
-        Assert.Equal("炸彈", ((Text)Field(window, "nameText")).text);
-        ((Button)Field(window, "buyButton")).onClick.Invoke();
+        Assert.Equal("20", ((Text)Field<object>(window, "priceText")).text);
+        Assert.Equal("炸彈", ((Text)Field<object>(window, "nameText")).text);
+        ((Button)Field<object>(window, "buyButton")).onClick.Invoke();
         Assert.Equal(new object[] { (byte)1, (byte)0 }, Calls("reqTrade").Single().Args);
 
         Server.Call(player, "OnOpenChest", new List<object> { new Dictionary<string, object> { { "type", (byte)0 }, { "id", (byte)1 }, { "amount", (ushort)1 } } });
@@ -146,11 +146,6 @@ public class ShopTests : GameTest
         Assert.True(window == null);
         Assert.Equal("炸彈", Open<RewardWindow>().rewardName.text);
         Assert.Empty(Engine.Errors);
-    }
-
-    internal static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
     }
 
     static ProductRoleUI RoleSlot(int role, int price)
@@ -202,16 +197,16 @@ public class ShopTests : GameTest
 
         popUps.ShowRoleBuyWindow(slot);
         var window = Open<RoleBuyWindow>();
-        string Text(string field) => ((Text)Field(window, field)).text;
+        string Text(string field) => ((Text)Field<object>(window, field)).text;
         Assert.Equal(("大力士", "3", "1", "L", "300"), (Text("nameText"), Text("speedText"), Text("toughnessText"), Text("sizeText"), Text("priceText")));
         Assert.Equal(new KBEngine.CardAttribute(1, GameDefination.GameData.GetCardData(1, 4)).EpCost.ToString(), Text("cdText"));
-        ((Button)Field(window, "buyButton")).onClick.Invoke();
+        ((Button)Field<object>(window, "buyButton")).onClick.Invoke();
         Assert.Equal(new object[] { (byte)4, (byte)2 }, Calls("reqTrade").Single().Args);
         window.Close();
         Frames();
 
         popUps.ShowRoleBuyWindow(unknown);
-        Assert.Equal("?", ((Text)Field(Open<RoleBuyWindow>(), "sizeText")).text);
+        Assert.Equal("?", ((Text)Field<object>(Open<RoleBuyWindow>(), "sizeText")).text);
         Assert.Empty(Engine.Errors);
     }
 
@@ -233,19 +228,19 @@ public class ShopTests : GameTest
         var coins = Product(ShopAvatar.ShopType.Coin, 1, 30, 1200);
         popUps.ShowCoinBuyWindow(coins);
         var coinWindow = Open<CoinBuyWindow>();
-        Assert.Equal("30", ((Text)Field(coinWindow, "priceText")).text);
-        Assert.Equal("1200", ((Text)Field(coinWindow, "amountText")).text);
-        Assert.Same(coins.provideSprite, ((Image)Field(coinWindow, "provideImage")).sprite);
-        Assert.Same(coins.imageIcon.sprite, ((Image)Field(coinWindow, "iconImage")).sprite);
+        Assert.Equal("30", ((Text)Field<object>(coinWindow, "priceText")).text);
+        Assert.Equal("1200", ((Text)Field<object>(coinWindow, "amountText")).text);
+        Assert.Same(coins.provideSprite, ((Image)Field<object>(coinWindow, "provideImage")).sprite);
+        Assert.Same(coins.imageIcon.sprite, ((Image)Field<object>(coinWindow, "iconImage")).sprite);
         coinWindow.Close();
         Frames();
 
         var chest = Product(ShopAvatar.ShopType.Chest, 1, 400, 1);
         popUps.ShowFleetBuyWindow(chest);
         var fleetWindow = Open<FleetBuyWindow>();
-        string Text(string field) => ((Text)Field(fleetWindow, field)).text;
+        string Text(string field) => ((Text)Field<object>(fleetWindow, field)).text;
         Assert.Equal(("400", "中型商船", "x60", "x12", "2"), (Text("priceText"), Text("fleetName"), Text("totalCard"), Text("bottomRarity2Card"), Text("bottomRarity3Card")));
-        ((Button)Field(fleetWindow, "buyButton")).onClick.Invoke();
+        ((Button)Field<object>(fleetWindow, "buyButton")).onClick.Invoke();
         Assert.Equal(new object[] { (byte)5, (byte)1 }, Calls("reqTrade").Single().Args);
         Assert.Empty(Engine.Errors);
     }

@@ -30,11 +30,6 @@ public class SignInTests : GameTest
         };
     }
 
-    private static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-    }
-
     /// <summary>The Login scene's Client with its two windows, hidden, and the frames that sign in.</summary>
     private static Client SignIn()
     {
@@ -54,17 +49,17 @@ public class SignInTests : GameTest
 
     private static DisconnectWinddow Window(Client client)
     {
-        return Get<DisconnectWinddow>(client, "disconnectedWindow");
+        return Field<DisconnectWinddow>(client, "disconnectedWindow");
     }
 
     private static YesNoWindow YesNo(Client client)
     {
-        return Get<YesNoWindow>(client, "yesNoWindow");
+        return Field<YesNoWindow>(client, "yesNoWindow");
     }
 
     private static string[] Texts(DisconnectWinddow window)
     {
-        return new[] { "titleText", "infoText", "buttonText" }.Select(f => Get<Text>(window, f).text).ToArray();
+        return new[] { "titleText", "infoText", "buttonText" }.Select(f => Field<Text>(window, f).text).ToArray();
     }
 
     private static object[] LoginArgs()
@@ -139,14 +134,14 @@ public class SignInTests : GameTest
         PlayGamesPlatform.StandInSave("Account", save);
         var window = YesNo(SignIn());
         Assert.True(window.gameObject.activeSelf);
-        Assert.Contains(question, Get<Text>(window, "contentText").text);
+        Assert.Contains(question, Field<Text>(window, "contentText").text);
         Assert.Empty(Calls("login"));
         return window;
     }
 
     private static void Click(YesNoWindow window, string button)
     {
-        Get<Button>(window, button).onClick.Invoke();
+        Field<Button>(window, button).onClick.Invoke();
         Frames(2);
     }
 

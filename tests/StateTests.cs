@@ -92,7 +92,7 @@ public class StateTests : MatchTest
 
     static SpriteRenderer Self(GameAvatar avatar)
     {
-        return (SpriteRenderer)typeof(GameAvatarUnit).GetField("Self", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(avatar.View);
+        return Field<SpriteRenderer>(avatar.View, "Self");
     }
 
     [Fact]

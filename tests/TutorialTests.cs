@@ -20,23 +20,10 @@ public class TutorialTests : GameTest
     private readonly IsoTransform avatarIso, pointIso;
     private readonly GameObject crow;
 
-    private static T Get<T>(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var f = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new MissingFieldException(field);
-    }
-
     /// <summary>Sets a field as the scene links it, dropping the stand-in's filler child for that field.</summary>
     private static void Link(Component component, string field, object value)
     {
-        var filler = Get<object>(component, field) as Component;
+        var filler = Field<object>(component, field) as Component;
         if (filler != null && filler.transform.parent == component.transform)
         {
             UnityEngine.Object.DestroyImmediate(filler.gameObject);
@@ -66,7 +53,7 @@ public class TutorialTests : GameTest
         windowObject.SetActive(false);
         new GameObject("Window").transform.SetParent(windowObject.transform, false);
         window = windowObject.AddComponent<TutorialWindow>();
-        Get<Text>(window, "title").text = "開始教學!";
+        Field<Text>(window, "title").text = "開始教學!";
 
         avatarIso = IsoObject("GameAvatar", new Vector3(0, 0, 0.45f));
         avatarIso.gameObject.tag = "GameAvatar";
@@ -98,7 +85,7 @@ public class TutorialTests : GameTest
 
     private string Title
     {
-        get { return Get<Text>(window, "title").text; }
+        get { return Field<Text>(window, "title").text; }
     }
 
     private void Drag(float x, float y, float thenX = 0, float thenY = 0)
@@ -118,7 +105,7 @@ public class TutorialTests : GameTest
         Assert.False(avatarIso.gameObject.activeSelf);
         window.Close();
         Assert.Equal("移動操作!", Title);
-        Assert.True(Get<GameObject>(window, "Finger").activeSelf);
+        Assert.True(Field<GameObject>(window, "Finger").activeSelf);
         window.Close();
         Assert.False(window.gameObject.activeSelf);
         Assert.False(blur.enabled);
@@ -221,8 +208,8 @@ public class LoadingTests : GameTest
         LobbyPlayer();
         var load = Load();
         Assert.Equal(new[] { "Lobby+" }, loaded);
-        var mask = Get(load, "mask") as Image;
-        var loading = Get(load, "loadingGameObject") as GameObject;
+        var mask = Field<object>(load, "mask") as Image;
+        var loading = Field<object>(load, "loadingGameObject") as GameObject;
         Engine.Run(0.6f);
         Assert.InRange(mask.color.a, 0.85f, 0.95f);
         Assert.False(load.gameObject.activeSelf);
@@ -247,10 +234,5 @@ public class LoadingTests : GameTest
         Put<KBEMain>();
         Load();
         Assert.Equal(new[] { "Login+" }, loaded);
-    }
-
-    private static object Get(object target, string field)
-    {
-        return target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
     }
 }
