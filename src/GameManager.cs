@@ -44,16 +44,9 @@ public class GameManager : MonoBehaviour
         gamebar = (KBEngineApp.app.player() as GameAvatar).Gamebar;
         FindObjectOfType<BoardManager>().Initialization(gamebar);
         FindObjectOfType<GameTimer>().SetGameStartTime(gamebar.StartTime);
-        // Entities made before this scene, the player's own avatar among them, get their views now;
-        // their states were added before anyone here could enable them, so each box is made anew.
+        // Entities made before this scene, the player's own avatar among them, get their views now.
         foreach (Entity entity in KBEngineApp.app.entities.Values.ToList())
         {
-            var avatar = entity as GameAvatar;
-            if (avatar != null)
-            {
-                avatar.stateBox = null;
-                avatar.set_state(null);
-            }
             onEnterWorld(entity);
         }
     }
@@ -112,13 +105,17 @@ public class GameManager : MonoBehaviour
         View view = instance.AddComponent(type) as View;
         entity.renderObj = instance;
         view.entity = entity as GameEntity;
-        // A view that enters while waiting to come back shows so at once.
-        if (entity.getDefinedProperty("ActiveTime") != null && view.entity.ActiveTime > ServerTime.Tick)
+        // A view that enters while waiting to come back shows so at once; one whose time has passed is activated.
+        if (entity.getDefinedProperty("ActiveTime") != null)
         {
             set_ActiveTime(view.entity);
         }
-        if (entity is GameAvatar)
+        var avatar = entity as GameAvatar;
+        if (avatar != null)
         {
+            // Its states were added before it had a view to enable them on, so its box is made anew.
+            avatar.stateBox = null;
+            avatar.set_state(null);
             KBEngine.Event.fireOut("OnGameAvatarJoin", entity);
         }
     }
@@ -133,25 +130,34 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The player's own view moves itself, so only the others follow the server.
+    /// Views follow the server; the player's own steering writes its entity's position without raising this.
     /// </summary>
     void set_position(Entity entity)
     {
         var view = (entity as GameEntity)?.View;
-        if (!entity.isPlayer() && view != null)
+        if (view != null)
         {
             view.iso.Position = entity.position;
         }
     }
 
+    /// <summary>
+    /// A state waits for its entity's view, whose making rebuilds the box.
+    /// </summary>
     void AddState(IStateEntity entity, State state)
     {
-        state.Enable();
+        if ((entity as GameEntity).View != null)
+        {
+            state.Enable();
+        }
     }
 
     void RemoveState(IStateEntity entity, State state)
     {
-        state.Disable();
+        if ((entity as GameEntity).View != null)
+        {
+            state.Disable();
+        }
     }
 
     void set_value(Item item, JsonData old)

@@ -11,15 +11,6 @@ public class CrownBotTests : MatchTest
 {
     static readonly (string, object) Walking = ("controlState", (byte)GameAvatar.ControlState.Walking);
 
-    /// <summary>The avatar prefab's body is the avatar's own.</summary>
-    static void OwnBody(params GameAvatar[] avatars)
-    {
-        foreach (var avatar in avatars)
-        {
-            Engine.SetField(avatar.View, "rigid", avatar.View.GetComponent<IsoRigidbody>());
-        }
-    }
-
     /// <summary>The scene's coin prefab: a trigger box (the asset kept off the board).</summary>
     static void CoinPrefab(GameManager manager)
     {
@@ -60,7 +51,6 @@ public class CrownBotTests : MatchTest
         CoinPrefab(PutMatchScene());
         var crown = Crown(new Vector3(1, 0, 3));
         Crown(new Vector3(4, 0, 2));
-        OwnBody(me);
         Engine.Run(1);
 
         var eat = Calls("reqEat").Single();
@@ -177,7 +167,6 @@ public class CrownBotTests : MatchTest
         var bot = Avatar(bar, new Vector3(4, 0, 4), ai: true, nickname: "b", changes: ("hasTreasure", (byte)1));
         ServerMoves();
         PutMatchScene();
-        OwnBody(bot);
         Engine.Run(2.5f);
 
         Vector2 from = me.View.NowCoodinate, to = bot.View.NowCoodinate;
@@ -194,7 +183,6 @@ public class CrownBotTests : MatchTest
         ServerMoves();
         CoinPrefab(PutMatchScene());
         var crown = Crown(new Vector3(1, 0, 4));
-        OwnBody(bot);
         var visited = new HashSet<Vector2>();
         for (int i = 0; i < 300 && CallsBy(bot, "reqEat").Count == 0; i++)
         {
@@ -214,7 +202,6 @@ public class CrownBotTests : MatchTest
         var bot = Avatar(bar, new Vector3(1, 0, 1), ai: true, nickname: "b");
         ServerMoves();
         PutMatchScene();
-        OwnBody(bot);
         Engine.Run(2.5f);
         Vector2 from = me.View.NowCoodinate, to = bot.View.NowCoodinate;
         Assert.True(Mathf.Abs(from.x - to.x) + Mathf.Abs(from.y - to.y) <= 5);

@@ -98,6 +98,11 @@ public class ItemTests : MatchTest
         var big = Item(9, new Vector3(2, 0, 2), me, "{}", 0, ("level", (byte)4), ("ActiveTime", ServerTime.Tick + 0.2), ("enableTime", ServerTime.Tick + 1));
         Engine.Run(1.5f);
         Assert.Contains(far.id + " ", Triggers(big));
+
+        // One that enters the world already active blasts all the same.
+        var late = Item(9, new Vector3(2, 0, 2), me, "{}", 0, ("ActiveTime", ServerTime.Tick - 0.1), ("enableTime", ServerTime.Tick + 1));
+        Engine.Run(1.5f);
+        Assert.Contains(me.id + " ", Triggers(late));
         Assert.Empty(Engine.Errors);
     }
 
@@ -201,7 +206,6 @@ public class ItemTests : MatchTest
         var item = Item(150, new Vector3(0, 0, 2), holder, "{\"time\":" + (Start - 9.5).ToString("R") + "}", 3);
         Frames(2);
         var bullet = Object.FindObjectOfType<Item_150_Bullet>();
-        Engine.SetField(bullet, "iso", bullet.GetComponent<Assets.UltimateIsometricToolkit.Scripts.Core.IsoTransform>());
         ServerTime.SetTime(Start);
         Frames();
         // 9.5 s after its time it is 1.5 s into its second run of 8 s: 4.5 ahead (give or take the clock's run).

@@ -73,8 +73,6 @@ public class MatchTests : MatchTest
         var bar = Bar();
         var me = Avatar(bar, position, player: true, changes: changes);
         PutMatchScene();
-        // The avatar prefab's body is the avatar's own.
-        Engine.SetField(me.View, "rigid", me.View.GetComponent<UltimateIsometricToolkit.physics.IsoRigidbody>());
         return me;
     }
 
@@ -161,6 +159,8 @@ public class MatchTests : MatchTest
         Assert.Single(Calls("reqDie"));
         Assert.True(dieUi.activeSelf);
 
+        // The server's answer: a new position, then the time to come back.
+        Server.SetPosition(me, new Vector3(4, 0, 4));
         Server.SetProperty(me, "ActiveTime", ServerTime.Tick + 3);
         Frames(2);
         Assert.Equal("3", die.oreTime.text);
@@ -174,7 +174,10 @@ public class MatchTests : MatchTest
         {
             Frames(1);
         }
+        Frames(3);
         Assert.True(view.gameObject.activeSelf);
+        Assert.Equal(new Vector3(4, 0, 4), view.iso.Position);
+        Assert.Single(Calls("reqDie"));
         Assert.False(dieUi.activeSelf);
         Assert.Empty(Engine.Errors);
     }

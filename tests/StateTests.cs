@@ -21,8 +21,6 @@ public class StateTests : MatchTest
         // As in a match, the player's avatar and its states come before the GameBar scene.
         Frames(2);
         PutMatchScene();
-        // The avatar prefab's body is the avatar's own.
-        Engine.SetField(me.View, "rigid", me.View.GetComponent<UltimateIsometricToolkit.physics.IsoRigidbody>());
         Frames(2);
         return me;
     }
@@ -143,6 +141,14 @@ public class StateTests : MatchTest
         Server.Call(me, "OnRemoveState", new Dictionary<string, object> { { "tag", "dig" } });
         Frames(2);
         Assert.Equal("GameAvatar", me.View.gameObject.tag);
+
+        // An avatar that joins mid-match brings its states, which wait for its view.
+        var late = Avatar(bar, new Vector3(3, 0, 3), ai: true, nickname: "late", changes: ("state", new List<object> {
+            StateInfo(13, ServerTime.Tick, 30, tag: "dig"), StateInfo(3, ServerTime.Tick, 30, 2) }));
+        Frames(2);
+        Assert.Equal("Dig", late.View.gameObject.tag);
+        Assert.Equal(0.4f, late.attrContainer.SlowSpeed, 3);
+        Assert.True(late.attrContainer.hasState(3));
         Assert.Empty(Engine.Errors);
     }
 

@@ -57,15 +57,12 @@ public class TutorialTests : GameTest
 
         avatarIso = IsoObject("GameAvatar", new Vector3(0, 0, 0.45f));
         avatarIso.gameObject.tag = "GameAvatar";
-        var rigid = avatarIso.gameObject.AddComponent<IsoRigidbody>();
+        avatarIso.gameObject.AddComponent<IsoRigidbody>();
         avatar = avatarIso.gameObject.AddComponent<Tutorial.GameAvatar>();
-        Link(avatar, "iso", avatarIso);
-        Link(avatar, "rigid", rigid);
         Link(avatar, "window", window);
 
         pointIso = IsoObject("Point", Vector3.zero);
-        Link(pointIso.gameObject.AddComponent<Tutorial.Point>(), "iso", pointIso);
-        Link(pointIso.GetComponent<Tutorial.Point>(), "window", window);
+        Link(pointIso.gameObject.AddComponent<Tutorial.Point>(), "window", window);
 
         crow = IsoObject("Crow", new Vector3(0, 0, 5)).gameObject;
         Engine.SetField(window, "crow", crow);

@@ -84,17 +84,31 @@ namespace UnityEngine
 
         static void FillObject(object target, GameObject owner, int nest)
         {
-            foreach (var f in SerializedFields(target.GetType()))
+            var fields = SerializedFields(target.GetType()).ToList();
+            foreach (var f in fields)
             {
                 if (!IsStub(f.DeclaringType) && f.GetValue(target) == null)
                 {
-                    var value = Blank(f.FieldType, f.Name, owner, nest);
+                    // A prefab's one reference of a type that its own object holds is that component.
+                    var value = (fields.Count(g => g.FieldType == f.FieldType) == 1 ? Own(f.FieldType, owner) : null)
+                        ?? Blank(f.FieldType, f.Name, owner, nest);
                     if (value != null)
                     {
                         f.SetValue(target, value);
                     }
                 }
             }
+        }
+
+        // A transform field stands for a child; a missing prefab is an isometric object, with an IsoTransform of its own.
+        static Component Own(Type type, GameObject owner)
+        {
+            if (owner.isPlaceholder && type == typeof(Assets.UltimateIsometricToolkit.Scripts.Core.IsoTransform))
+            {
+                return owner.GetComponent(type);
+            }
+            return !typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type) ? null
+                : owner.components.FirstOrDefault(type.IsInstanceOfType);
         }
 
         static object Blank(Type type, string name, GameObject owner, int nest)
