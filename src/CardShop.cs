@@ -17,6 +17,9 @@ public class CardShop : MonoBehaviour
     [SerializeField]
     private ProductCardUI[] CardProduct;
 
+    [SerializeField]
+    private ProductCardUI[] ExchangeProduct;
+
     public double DeltaTime
     {
         // Seconds left until restock; zero or negative means the restock time has passed.
@@ -31,10 +34,15 @@ public class CardShop : MonoBehaviour
     private void Start()
     {
         var CardShopItems = _shopAvatar.TradeList[ShopAvatar.ShopType.BuyCard];
-        // Assumes CardProduct has at least as many slots as the server sends items.
+        // Assumes CardProduct and ExchangeProduct have at least as many slots as the server sends items.
         for (var i = 0; i < CardShopItems.Count; i++)
         {
             CardProduct[i].SetShopItem(CardShopItems[i], i);
+        }
+        var ExchangeItems = _shopAvatar.TradeList[ShopAvatar.ShopType.ExchangeCard];
+        for (var i = 0; i < ExchangeItems.Count; i++)
+        {
+            ExchangeProduct[i].SetShopItem(ExchangeItems[i], i);
         }
     }
 

@@ -11,11 +11,13 @@ public class FreeRoleWindow : Window<IEnumerable<Role>>
     public Image RoleImage;
     public Image WindowImage;
     /// <summary>
-    /// The list is copied so removing shown roles leaves the caller's collection untouched.
+    /// The list is copied so removing shown roles leaves the caller's collection untouched; the
+    /// first role is shown at once.
     /// </summary>
     protected override void SetContent(IEnumerable<Role> roles)
     {
         freeRoles = roles.ToList();
+        RoleImage.sprite = freeRoles.First().resource.Icon;
     }
     protected override void CloseRendering()
     {
@@ -29,13 +31,13 @@ public class FreeRoleWindow : Window<IEnumerable<Role>>
     }
     public void OnOkButtonClick()
     {
-        // Throws on an empty list. The removed role's icon is only shown when more roles remain;
-        // after the last one the window closes.
+        // Throws on an empty list. The shown role is removed and the next one shown; after the
+        // last one the window closes.
         Role r = freeRoles.First();
         freeRoles.Remove(r);
         if (freeRoles.Count > 0)
         {
-            RoleImage.sprite = r.resource.Icon;
+            RoleImage.sprite = freeRoles.First().resource.Icon;
             RoleImage.transform.DOKill();
             RoleImage.transform.DOScale(Vector3.one, 0.2f).
             ChangeStartValue(Vector3.zero).SetEase(Ease.OutBack);

@@ -196,7 +196,7 @@ public class RewardWindow : Window<Reward[]>
 					barText.text = reward.oldAmount.ToString();
 
 					//經過0.3秒金色的字從舊的數量數到新的數量
-					DOTween.To(() => reward.oldAmount,
+					var count = DOTween.To(() => reward.oldAmount,
 							   x => barText.text = x + "/" + (reward.maxAmount == 0
 										  ? maxAmount.ToString()
 										  : reward.maxAmount.ToString()),
@@ -212,7 +212,9 @@ public class RewardWindow : Window<Reward[]>
 					}
 					else
 					{
-						// A maxAmount of 0 means no upgrade cost was found and shows MAX.
+						// A maxAmount of 0 means no upgrade cost was found and shows MAX; the count
+						// stops so that MAX stays.
+						count.Kill();
 						barText.text = "MAX";
 						bar.fillAmount = 1f;
 					}

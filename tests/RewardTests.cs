@@ -76,6 +76,7 @@ public class RewardTests : GameTest
         Assert.Equal(" Level 1", window.rewardLevel.text);
 
         window.ShowNextReward();
+        Frames(30);
         Assert.Equal("烏雲", window.rewardName.text);
         Assert.Equal("0", window.rewardRemain.text);
         Assert.Equal("MAX", window.barText.text);

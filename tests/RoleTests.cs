@@ -130,10 +130,11 @@ public class RoleTests : GameTest
         new GameObject("Window").transform.SetParent(window.transform, false);
         window.Open(avatar.FreeRoles);
         Frames();
+        Assert.Same(new GameResource(GameResource.Type.Role, 2).Icon, window.RoleImage.sprite);
 
         window.OnOkButtonClick();
         Engine.Run(0.5f);
-        Assert.Same(new GameResource(GameResource.Type.Role, 2).Icon, window.RoleImage.sprite);
+        Assert.Same(new GameResource(GameResource.Type.Role, 3).Icon, window.RoleImage.sprite);
         Assert.True(window != null);
 
         window.OnOkButtonClick();

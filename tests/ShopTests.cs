@@ -51,10 +51,15 @@ public class ShopTests : GameTest
     public void CardShopFillsItsSlotsAndAsksForRestockWhenDue()
     {
         var player = LobbyPlayer(("buyCardList", new List<object> { LobbyData.ShopItem(0, 1, 1, 20, 5), LobbyData.ShopItem(1, 2, 1, 30, 0) }),
-            ("cardShopUpdateTime", ServerTime.Tick + 3750));
+            ("cardShopUpdateTime", ServerTime.Tick + 3750), ("exchangeCardList", new List<object> { Exchange(1) }),
+            ("cards", new List<object> { LobbyData.Card(0, 1, 1, 0, 1), LobbyData.Card(1, 2, 1, 0, 2), LobbyData.Card(1, 1, 1, 3, 3),
+                LobbyData.Card(0, 2, 1, 1, 4), LobbyData.Card(1, 3, 1, 0, 5) }));
+        Put<Effect>();
         var slots = new[] { CardSlot(), CardSlot() };
+        var exchange = CardSlot(ShopAvatar.ShopType.ExchangeCard);
         var shop = Put<CardShop>();
         Engine.SetField(shop, "CardProduct", slots);
+        Engine.SetField(shop, "ExchangeProduct", new[] { exchange });
         Frames();
 
         Assert.Equal("20", slots[0].priceText.text);
@@ -71,11 +76,32 @@ public class ShopTests : GameTest
         Server.SetProperty(player, "cardShopUpdateTime", ServerTime.Tick - 1);
         Engine.Run(1.1f);
         Assert.NotEmpty(Calls("reqUpdateCardShop"));
+
+        // The exchange slot: 隱身 for 加速 x3 and 飛鏢 x2, checked against the player's cards.
+        Assert.Equal("交換", exchange.priceText.text);
+        Assert.Same(player.Cards[4].resource.Icon, exchange.imageIcon.sprite);
+        exchange.Transaction();
+        Frames();
+        Assert.Contains("卡片不足,無法交換!!", Prompts());
+        Assert.Empty(Calls("reqTrade"));
+        Server.Call(player, "OnUpdateCard", LobbyData.Card(0, 2, 1, 2, 4));
+        exchange.Transaction();
+        Assert.Equal(new object[] { (byte)2, (byte)0 }, Calls("reqTrade").Single().Args);
+        Server.Call(player, "OnTrade", (byte)2, (byte)0, Exchange(0));
+        Frames();
+        Assert.Same(exchange.SoldOutSprite, exchange.priceImage.sprite);
         Assert.Empty(Engine.Errors);
     }
 
+    static Dictionary<string, object> Exchange(sbyte remainder)
+    {
+        var item = LobbyData.ShopItem(1, 3, 1, 0, remainder);
+        item["require"] = new List<object> { Require(1, 1, 3), Require(0, 2, 2) };
+        return item;
+    }
+
     [Fact]
-    public void CardTransactionChecksSoldOutCoinsTopLevelAndCardsInOrder()
+    public void CardTransactionChecksSoldOutCoinsAndTopLevelInOrder()
     {
         var player = LobbyPlayer(("coin", (uint)10), ("buyCardList", new List<object> { LobbyData.ShopItem(0, 1, 1, 20, 0) }));
         Put<Effect>();
@@ -99,21 +125,7 @@ public class ShopTests : GameTest
         slot.Transaction();
         Frames();
         Assert.Contains("卡片已滿級!", Prompts());
-
-        Server.Call(player, "OnUpdateCard", LobbyData.Card(1, 2, 1, 1, 2));
-        var exchange = CardSlot(ShopAvatar.ShopType.ExchangeCard);
-        var item = LobbyData.ShopItem(1, 2, 1, 0, 1);
-        item["require"] = new List<object> { Require(0, 1, 3), Require(1, 2, 1) };
-        exchange.SetShopItem(new ShopItem(item), 3);
-        Assert.Equal("交換", exchange.priceText.text);
-        exchange.Transaction();
-        Frames();
-        Assert.Contains("卡片不足,無法交換!!", Prompts());
         Assert.Empty(Calls("reqTrade"));
-
-        Server.Call(player, "OnUpdateCard", LobbyData.Card(0, 1, 9, 3, 1));
-        exchange.Transaction();
-        Assert.Equal(new object[] { (byte)2, (byte)3 }, Calls("reqTrade").Single().Args);
         Assert.Empty(Engine.Errors);
     }
 
