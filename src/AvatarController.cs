@@ -45,10 +45,14 @@ public class AvatarController : MonoBehaviour, IDragHandler, IBeginDragHandler
     #region Unity Message
     private void Awake()
     {
-        // Registers in Awake but drops every registration in OnDisable, so a disabled controller
-        // stops reacting to death events.
-        KBEngine.Event.registerOut("AvatarIsDie", this, "AvatarIsDie");
         _avatar = KBEngine.KBEngineApp.app.player() as KBEngine.GameAvatar;
+    }
+
+    // Registers on each enable and drops every registration in OnDisable, so only a disabled
+    // controller stops reacting to death events.
+    private void OnEnable()
+    {
+        KBEngine.Event.registerOut("AvatarIsDie", this, "AvatarIsDie");
     }
 
     private void OnDisable()

@@ -17,6 +17,11 @@ public class BoardManager : MonoBehaviour
         KBEngine.Event.registerOut("OnUpdateTiles", this, "OnUpdateTiles");
     }
 
+    void OnDestroy()
+    {
+        KBEngine.Event.deregisterOut(this);
+    }
+
     public void Initialization(TileContainer board)
     {
         var grid = board.tiles;

@@ -65,6 +65,7 @@ public class CardButton : MonoBehaviour {
 	void OnDestroy ()
 	{
 		KBEngine.Event.deregisterOut (this);
+		Destroy (icon.material);
 	}
 
 	void OnEnable() {
@@ -114,8 +115,8 @@ public class CardButton : MonoBehaviour {
 			return;
 		}
 
-		// An unusable avatar greys the card out and zeroes the fill, which also blocks
-		// TryCreateItem.
+		// An unusable avatar greys the card out and zeroes the fill; GameAvatarUnit.CreateItem
+		// then blocks the use itself.
 		if (_avatar.attrContainer.IsUseable == false) {
 			icon.color = new Color (0.5f, 0.5f, 0.5f, 0.4f);
 			frameSprite.SetActive (false);
@@ -185,8 +186,8 @@ public class CardButton : MonoBehaviour {
 	{
 		transform.DOKill ();
 		transform.localScale = new Vector3 (1.2f, 0.8f);
-		// Card mode fires on press for quick use; OnPointerClick may call TryCreateItem again on
-		// release.
+		// Card mode fires on press for quick use; the release's OnPointerClick then finds the
+		// cooldown restarted.
 		if (ButtonMode == AvatarController.Mode.Card) {
 			TryCreateItem ();
 		}

@@ -421,6 +421,9 @@ public class GameAvatarUnit : View<KBEngine.GameAvatar>
         {
             Effect.Instance.CreateStart(transform.position + new Vector3(0, 0.5f, 0));
             entity.ReqUseCard(index, NowIsoPosition, Front);
+            // The slot's cooldown restarts now, so the release after the press cannot send the
+            // card again before the server's timestamp arrives.
+            entity.OnUpdateCardTimestamp((byte)(index - 1), ServerTime.Tick);
         }
     }
 

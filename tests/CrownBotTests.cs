@@ -264,6 +264,8 @@ public class CrownBotTests : MatchTest
         PutMatchScene();
         Crown(new Vector3(1, 0, 6));
         var ghost = Item(101, new Vector3(6, 0, 4), me);
+        // A ghost whose holder is not on this client walks too.
+        var orphan = Item(101, new Vector3(2, 0, 2), me, "{}", 0, ("GameAvatarId", 9999));
         var visited = new HashSet<Vector2>();
         for (int i = 0; i < 150; i++)
         {
@@ -272,6 +274,22 @@ public class CrownBotTests : MatchTest
         }
         Assert.Contains(new Vector2(1, 6), visited);
         Assert.Contains(CallsBy(ghost, "reqFront"), c => System.Convert.ToByte(c.Args[0]) == 1);
+        Assert.NotEqual(new Vector2(2, 2), orphan.View.NowCoodinate);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void APathSearchedBackFromAnEarlierEndStopsAtItsStart()
+    {
+        Avatar(Bar(6, 6), new Vector3(5, 0, 5), player: true);
+        PutMatchScene();
+        Frames();
+        var map = new AStarAlgorithm.NodeMap();
+        map.FetchTileMap();
+        Assert.Equal(7, map.FindPath(new Vector2(0, 0), new Vector2(3, 3)).Count);
+        var back = System.Threading.Tasks.Task.Run(() => map.FindPath(new Vector2(3, 3), new Vector2(0, 0)));
+        Assert.True(back.Wait(2000));
+        Assert.Equal(new[] { new Vector2(3, 3), new Vector2(0, 0) }, new[] { back.Result.First().coordinate, back.Result.Last().coordinate });
+        Assert.Equal(7, back.Result.Count);
     }
 }

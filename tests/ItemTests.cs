@@ -51,10 +51,13 @@ public class ItemTests : MatchTest
     {
         Match();
         var bomb = Item(1, new Vector3(3, 0, 3), me);
+        // Another player's bomb: its own client reports the blast, this one does not.
+        var others = Item(1, new Vector3(4, 0, 4), Avatar(bar, new Vector3(5, 0, 5), nickname: "o"));
         Engine.Run(0.6f);
         Assert.Empty(Triggers(bomb));
         Engine.Run(0.2f);
         Assert.Equal(new object[] { "0 " }, Triggers(bomb));
+        Assert.Empty(Triggers(others));
         Assert.False(bomb.View.gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }

@@ -213,6 +213,9 @@ public class MatchTests : MatchTest
         Frames(1);
         Assert.False(timeText.gameObject.activeSelf);
         Assert.True(((GameObject)Field<object>(button, "frameSprite")).activeSelf);
+        // A tap: the press uses the card, the release's click finds it cooling down.
+        button.OnPointerDown();
+        Frames(1);
         button.OnPointerClick();
         Assert.Equal(new object[] { (byte)2, new Vector3(1, 0, 1), (byte)0 }, Calls("reqUseCard").Single().Args);
 

@@ -52,6 +52,9 @@ public class SpellTests : MatchTest
         Frames(2);
         Assert.Equal(new[] { "{\"type\":0,\"id\":" + ahead.id + "}", "{\"type\":1,\"x\":\"3\",\"z\":\"2\"}" }, Use(me, 1));
         Assert.True(Crashed(3, 2));
+        // The server sends a new spell list: its spells are the ones used.
+        Server.SetProperty(me, "spellInfo", new List<object> { SpellInfo(2, 5) });
+        Assert.Equal(new[] { "{\"type\":0,\"id\":" + ahead.id + "}" }, Use(me, 2));
         Assert.Empty(Engine.Errors);
     }
 

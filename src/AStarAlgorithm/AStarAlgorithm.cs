@@ -91,6 +91,8 @@ namespace AStarAlgorithm
             Dictionary<Node, float> H_Cost = new Dictionary<Node, float>();
 
             //首先把起点放入到openList中
+            // The start may keep a parent from an earlier search; the path walk must stop at it.
+            startNode.parent = null;
             G_Cost[startNode] = 0;
             H_Cost[startNode] = HeuristicEstimateCost(startNode, endNode);
             openList.Add(startNode);

@@ -29,10 +29,11 @@ namespace KBEngine
 
 			if (spellInfo != null)
 			{
-				// The SpellBox is rebuilt when none exists yet or the callback passes the same
-				// list object, and only then is it registered for "UseSpell".
-				if(this._spell == null || spellInfo == old)
+				// The SpellBox is rebuilt when none exists yet or the server sent a new list, and
+				// the new one replaces the old one for "UseSpell".
+				if(this._spell == null || spellInfo != old)
 				{
+					Event.deregisterOut (this._spell);
 					this._spell = new SpellBox (spellInfo, this);
 					Event.registerOut ("UseSpell", this._spell, "UseSpell");
 				}

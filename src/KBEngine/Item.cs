@@ -86,8 +86,8 @@ namespace KBEngine
 
         /// <summary>
         /// An avatar with focus reports only on its own client. Otherwise the holder's client
-        /// reports, or any client when the holder is absent or unfocused. Other entity types always
-        /// pass.
+        /// reports, or any client when the holder is absent or unfocused; an item or no entity (a
+        /// blast) goes the same way. Other entity types always pass.
         /// </summary>
         public bool isCandidateSender(Entity entity)
         {
@@ -126,7 +126,7 @@ namespace KBEngine
 
                 return false;
             }
-            else if (entity is Item)
+            else if (entity is Item || entity == null)
             {
                 var holder = Holder as GameAvatar;
                 if (holder == null)

@@ -39,7 +39,7 @@ namespace KBEngine
 
             holder = entity.Holder as GameAvatar;
             // Copies the holder's animator, size and scale so it mirrors the holder. When holder
-            // is null, anim stays null and Update throws.
+            // is null, anim stays null and Update only moves it.
             if (holder != null && holder != null)
             {
                 gameObject.layer = LayerMask.NameToLayer("GameAvatarUnit");
@@ -56,8 +56,11 @@ namespace KBEngine
 
         void Update()
         {
-            HolderOwnOreHandle();
-            AnimationHandle();
+            if (anim != null)
+            {
+                HolderOwnOreHandle();
+                AnimationHandle();
+            }
             PositionUpdate();
         }
 

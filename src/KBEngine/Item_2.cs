@@ -31,12 +31,14 @@ namespace KBEngine
             var temp = GetComponent<IsoTransform>().Position;
             // Catches up for time passed since activation at 6 units per second; negative elapsed
             // time is clamped to no offset.
-            iso.Position += Forward * Convert.ToSingle(Math.Max(0, (ServerTime.Tick - entity.ActiveTime) * 6));
-            // Then slides a further 6 units in 1 second at constant speed and destroys itself.
+            var elapsed = Math.Max(0, ServerTime.Tick - entity.ActiveTime);
+            iso.Position += Forward * Convert.ToSingle(elapsed * 6);
+            // Then slides the rest of its 6 units from the start, in what is left of its 1 second,
+            // and destroys itself.
             DOTween.To(
                 () => iso.Position,
                 x => iso.Position = x,
-                iso.Position + Forward * 6, 1).SetEase(Ease.Linear).OnComplete(() =>
+                temp + Forward * 6, Convert.ToSingle(Math.Max(0, 1 - elapsed))).SetEase(Ease.Linear).OnComplete(() =>
                 {
                     Destroy(gameObject);
                 });
