@@ -26,8 +26,6 @@ public class ArenaPage : LobbyPage {
 
     void Start()
     {
-        // Start runs after Awake, so events registered in Awake can fire before this is set.
-        arenaAvatar = KBEngine.KBEngineApp.app.player() as KBEngine.ArenaAvatar;
         Refresh();
     }
 
@@ -39,6 +37,8 @@ public class ArenaPage : LobbyPage {
 
     void Awake()
     {         
+        // Set before the registrations, as their events can fire before Start.
+        arenaAvatar = KBEngine.KBEngineApp.app.player() as KBEngine.ArenaAvatar;
         KBEngine.Event.registerOut("set_arenaState", this, "SetArenaState");
         KBEngine.Event.registerOut("AddMission", this, "OnAddMission");
         KBEngine.Event.registerOut("UpdateMission", this, "OnUpdateMission");

@@ -62,6 +62,8 @@ public class AvatarInfo : MonoBehaviour {
 		// 0.05 s per coin, capped at 0.5 s: going from 100 to 104 takes 0.2 s, and any change of
 		// 10 or more takes 0.5 s.
 		float duration = Mathf.Clamp(Mathf.Abs(tValue - oValue) * 0.05f, 0, 0.5F);
-		DOTween.To(() => oValue, x => CoinAmount.text = x.ToString(), tValue, duration).SetEase(Ease.Linear);
+		// An earlier count still running stops, so the last amount is the one left shown.
+		CoinAmount.DOKill();
+		DOTween.To(() => oValue, x => CoinAmount.text = x.ToString(), tValue, duration).SetEase(Ease.Linear).SetTarget(CoinAmount);
 	}
 }

@@ -65,9 +65,9 @@ public class CardShop : MonoBehaviour
                 string sd = string.Format("{0:D1}秒", s.Seconds);
 
                 string[] str = { d, h, m, sd };
-                // Leading empty units are dropped so the text shows the two largest units present,
-                // e.g. 3725 seconds gives "1小時2分鐘後更新".
-                str = str.SkipWhile(string.IsNullOrEmpty).ToArray<string>();
+                // Empty units are dropped so the text shows the two largest units present,
+                // e.g. 3725 seconds gives "1小時2分鐘後更新" and 3605 seconds "1小時5秒後更新".
+                str = str.Where(x => !string.IsNullOrEmpty(x)).ToArray<string>();
                 if (str.Length > 1)
                     RefreshTimeText.text = string.Format("{0}{1}後更新", str[0], str[1]);
                 else

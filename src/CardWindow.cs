@@ -161,6 +161,14 @@ public class CardWindow : Window<Card>
         InfoText.text = _card.info;
         bool isUpgradeEnable = false;
 
+        // An unlocked card's amount look, as the deck's tiles show it; a locked card replaces it.
+        AmountText.font = Resources.Load<Font>("Fonts/Digitalt");
+        AmountText.color = Color.white;
+        if (AmountText.GetComponent<Outline>() == null)
+            AmountText.gameObject.AddComponent<Outline>();
+        BarAmount.transform.parent.gameObject.SetActive(true);
+        BarAmount.gameObject.SetActive(true);
+
         //升級相關
         if (_card.level == 0)
         {
@@ -176,6 +184,7 @@ public class CardWindow : Window<Card>
         else if (_card.upgradeCost != null)
         {
             LobbyAvatar player = KBEngineApp.app.player() as LobbyAvatar;
+            UpgradeButton.gameObject.SetActive(true);
             // The button sprite only looks enabled when both coins and card count suffice;
             // OnUpgradeButtonClick repeats these checks itself.
             isUpgradeEnable = player.Coin >= _card.upgradeCost.coin && _card.amount >= _card.upgradeCost.amount;

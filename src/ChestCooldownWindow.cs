@@ -50,6 +50,9 @@ public class ChestCooldownWindow : Window<KBEngine.Fleet>
     /// <param name="fleet">垂釣或商店艦隊</param>
     private void SetFleetUI(Fleet fleet)
     {
+        // The other fleet's changes are not this window's.
+        if (fleet != this.fleet)
+            return;
         if (DeltaTime > 0)
             SetUnCompeteUI(fleet);
         else
@@ -130,10 +133,10 @@ public class ChestCooldownWindow : Window<KBEngine.Fleet>
             var minsStr = timeSpan.Minutes >= 1 ? string.Format("{0:D1}分鐘", timeSpan.Minutes) : string.Empty;
             var secStr = string.Format("{0:D1}秒", timeSpan.Seconds);
             string[] strs = new string[] { dayStr, hourStr, minsStr, secStr };
-            // Leading empty units are dropped so only the two largest nonzero units show, e.g.
-            // 3700 seconds reads as 1小時1分鐘; seconds are always present, so the array never ends up
-            // empty.
-            strs = strs.SkipWhile(str => string.IsNullOrEmpty(str)).ToArray();
+            // Empty units are dropped so only the two largest nonzero units show, e.g. 3700
+            // seconds reads as 1小時1分鐘 and 3605 as 1小時5秒; seconds are always present, so the
+            // array never ends up empty.
+            strs = strs.Where(str => !string.IsNullOrEmpty(str)).ToArray();
             if (strs.Length > 1)
                 timeText.text = string.Format("{0}{1}", strs[0], strs[1]);
             else

@@ -46,7 +46,7 @@ public class ProductCardUI : ProductUI
     {
         LobbyAvatar lobbyAvatar = KBEngineApp.app.player() as LobbyAvatar;
         // Links the shop slot to the player's owned card of the same resource type and id; KBCard
-        // stays null when the player has none, which later reads dereference.
+        // stays null when the player has none, and the slot then shows the card as locked.
         this.KBCard = lobbyAvatar.Cards.Find(c => c.resource.type.ToString() == shopItem.productResource.type.ToString()
                                                   && c.resource.id == shopItem.productResource.id);
     }
@@ -63,7 +63,7 @@ public class ProductCardUI : ProductUI
     protected override void RefreshProduct()
     {
         imageIcon.sprite = shopItem.productResource.Icon;
-        rarityImage.sprite = this.KBCard.resource.RarityIcon;
+        rarityImage.sprite = shopItem.productResource.RarityIcon;
 
         if (shopItem.remainder > 0)
         {
@@ -120,7 +120,7 @@ public class ProductCardUI : ProductUI
             KBEngine.Event.fireOut( "ShowPrompt", "該卡片已售完!");
         else if (lobbyAvatar.Coin < coinPrice)
             KBEngine.Event.fireOut( "ShowPrompt", "金幣不足!");
-        else if (this.KBCard.upgradeCost == null)
+        else if (this.KBCard != null && this.KBCard.upgradeCost == null)
             KBEngine.Event.fireOut( "ShowPrompt", "卡片已滿級!");
         else if(!isEnough)
             KBEngine.Event.fireOut( "ShowPrompt", "卡片不足,無法交換!!");
@@ -130,7 +130,12 @@ public class ProductCardUI : ProductUI
 
     private void RefreshCard()
     {
-        if (this.KBCard.upgradeCost != null)
+        if (this.KBCard == null)
+        {
+            amountImage.fillAmount = 0f;
+            amountText.text = "未解鎖";
+        }
+        else if (this.KBCard.upgradeCost != null)
         {
             // Progress towards the next upgrade, e.g. 6 owned of 10 needed gives a fill of 0.6.
             amountImage.fillAmount = (float)this.KBCard.amount / (float)this.KBCard.upgradeCost.amount;
@@ -147,15 +152,19 @@ public class ProductCardUI : ProductUI
 
     public override void LongPressEvent()
     {
-        GameObject.FindGameObjectWithTag("PopUpCanvas")
-            .GetComponent<PopUpManager>()
-            .ShowWindow<CardWindow, Card>(this.KBCard);
+        // A card the player does not own yet has no details to show.
+        if (this.KBCard != null)
+            GameObject.FindGameObjectWithTag("PopUpCanvas")
+                .GetComponent<PopUpManager>()
+                .ShowWindow<CardWindow, Card>(this.KBCard);
     }
 
     public override void ClickEvent()
     {
-        GameObject.FindGameObjectWithTag("PopUpCanvas")
-            .GetComponent<PopUpManager>()
-            .ShowWindow<CardWindow, Card>(this.KBCard);
+        // A card the player does not own yet has no details to show.
+        if (this.KBCard != null)
+            GameObject.FindGameObjectWithTag("PopUpCanvas")
+                .GetComponent<PopUpManager>()
+                .ShowWindow<CardWindow, Card>(this.KBCard);
     }
 }

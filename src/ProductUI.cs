@@ -76,6 +76,12 @@ public class ProductUI : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
         }
     }
 
+    // A slot disabled while pressed gets no pointer-up; its timer stops with it.
+    void OnDisable()
+    {
+        LPCoroutine = null;
+    }
+
     IEnumerator TryLongPress()
     {
         yield return new WaitForSeconds(0.3f);

@@ -101,13 +101,16 @@ public class RankingPage : LobbyPage
         // wait for them.
         FB.API(unit.FBid, HttpMethod.GET, (IGraphResult graphResult) =>
         {
-            unit.NameText.text = graphResult.ResultDictionary["name"].ToString();
+            // A failed request has no name; the unit keeps its blank one.
+            if (graphResult.ResultDictionary != null && graphResult.ResultDictionary.ContainsKey("name"))
+                unit.NameText.text = graphResult.ResultDictionary["name"].ToString();
         });
         FB.API(unit.FBid + "/picture?height=128&width=128", HttpMethod.GET, (IGraphResult graphResult) =>
         {
             // The rect assumes the returned texture is exactly 128x128, the size asked for in the
-            // query.
-            unit.UserIcon.sprite = Sprite.Create(
+            // query; a failed request has none and the unit keeps its icon.
+            if (graphResult.Texture != null)
+                unit.UserIcon.sprite = Sprite.Create(
                                 graphResult.Texture,
                                 new Rect(0, 0, 128, 128),
                                 new Vector2());

@@ -123,15 +123,16 @@ public class RoleWindow : Window<RoleSelection> {
                 .Join(iconImage.transform.DOScale(TelescopicBrake.valueY, fadeTime))
                 .OnComplete(() => iconImage.raycastTarget = true);
 
-        // Each graphic fades to 0 and then snaps back to 1 right away, so the next open starts
-        // from full alpha. EndClose runs once all fades are done.
+        // Each graphic fades to 0 and then snaps back to its own alpha right away, so the next
+        // open starts from it. EndClose runs once all fades are done.
         var seq = DOTween.Sequence();
         var noFadeGraphics = GetComponentsInChildren<Graphic>().Except(noNeedToFadeGraphics).ToArray();
         for (int i = 0; i < noFadeGraphics.Length; i++) {
             noFadeGraphics[i].DOKill();
+            var alpha = noFadeGraphics[i].color.a;
             var sup = DOTween.Sequence()
                 .Append(noFadeGraphics[i].DOFade(0, fadeTime))
-                .Append(noFadeGraphics[i].DOFade(1, 0));
+                .Append(noFadeGraphics[i].DOFade(alpha, 0));
             seq.Join(sup);
         }
         seq.OnComplete(EndClose);

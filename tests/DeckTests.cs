@@ -177,6 +177,25 @@ public class DeckTests : GameTest
     }
 
     [Fact]
+    public void ACardUnlockedWhileItsWindowShowsGetsItsBarAndUpgradeButton()
+    {
+        Lobby((0, 1, 0, 0, 1));
+        popUps.ShowCardWindow(CardOf(player, 0, 1));
+        var window = (CardWindow)ProfileTests.Shown(popUps).Single();
+        Assert.Equal("未解鎖", window.AmountText.text);
+        Assert.False(window.UpgradeButton.gameObject.activeSelf);
+        Frames();
+        Server.Call(player, "OnUpdateCard", LobbyData.Card(0, 1, 1, 0, 1));
+        Frames(2);
+        Assert.Equal("0 / 2", window.AmountText.text);
+        Assert.True(window.UpgradeButton.gameObject.activeSelf);
+        Assert.True(window.BarAmount.gameObject.activeSelf && window.BarAmount.transform.parent.gameObject.activeSelf);
+        Assert.Equal(Color.white, window.AmountText.color);
+        Assert.NotNull(window.AmountText.GetComponent<Outline>());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void UpgradeChecksTopLevelThenCardsThenCoins()
     {
         Lobby((0, 2, 9, 0, 1), (0, 3, 6, 10, 0), (0, 5, 6, 200, 0), (0, 4, 1, 5, 0));

@@ -195,6 +195,13 @@ public class MissionArenaTests : GameTest
         Frames();
         Assert.Same(Field<Sprite>(page, "stanbySprite"), image.sprite);
         Assert.Same(Field<Sprite>(page, "stanbyPressSprite"), page.ArenaButton.spriteState.pressedSprite);
+
+        // A page made in the frame, whose state event comes before its Start.
+        var late = Put<ArenaPage>();
+        late.ArenaButton.gameObject.AddComponent<Animator>();
+        Server.SetProperty(avatar, "arenaState", (byte)ArenaAvatar.State.Standby);
+        KBEngine.Event.processOutEvents();
+        Assert.Same(Field<Sprite>(late, "cancelSprite"), late.ArenaButton.GetComponent<Image>().sprite);
         Assert.Empty(Engine.Errors);
     }
 

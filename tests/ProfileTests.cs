@@ -64,6 +64,13 @@ public class ProfileTests : GameTest
         Assert.InRange(int.Parse(info.CoinAmount.text), 501, 509);
         Engine.Run(0.3f);
         Assert.Equal("510", info.CoinAmount.text);
+        // A second amount while the first still counts: the second is the one left.
+        Server.SetProperty(player, "coin", (uint)610);
+        Engine.Run(0.1f);
+        uint second = uint.Parse(info.CoinAmount.text) + 1;
+        Server.SetProperty(player, "coin", second);
+        Engine.Run(0.6f);
+        Assert.Equal(second.ToString(), info.CoinAmount.text);
         Assert.Equal("Bob", info.NameText.text);
         Assert.Equal("LEVEL 2", info.LevelText.text);
         Assert.Same(Resources.Load<Sprite>("GameResource/Role/3/avatar"), info.UserIcon.sprite);

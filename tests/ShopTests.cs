@@ -50,12 +50,12 @@ public class ShopTests : GameTest
     [Fact]
     public void CardShopFillsItsSlotsAndAsksForRestockWhenDue()
     {
-        var player = LobbyPlayer(("buyCardList", new List<object> { LobbyData.ShopItem(0, 1, 1, 20, 5), LobbyData.ShopItem(1, 2, 1, 30, 0) }),
+        var player = LobbyPlayer(("buyCardList", new List<object> { LobbyData.ShopItem(0, 1, 1, 20, 5), LobbyData.ShopItem(1, 2, 1, 30, 0), LobbyData.ShopItem(0, 3, 1, 40, 1) }),
             ("cardShopUpdateTime", ServerTime.Tick + 3750), ("exchangeCardList", new List<object> { Exchange(1) }),
             ("cards", new List<object> { LobbyData.Card(0, 1, 1, 0, 1), LobbyData.Card(1, 2, 1, 0, 2), LobbyData.Card(1, 1, 1, 3, 3),
                 LobbyData.Card(0, 2, 1, 1, 4), LobbyData.Card(1, 3, 1, 0, 5) }));
         Put<Effect>();
-        var slots = new[] { CardSlot(), CardSlot() };
+        var slots = new[] { CardSlot(), CardSlot(), CardSlot() };
         var exchange = CardSlot(ShopAvatar.ShopType.ExchangeCard);
         var shop = Put<CardShop>();
         Engine.SetField(shop, "CardProduct", slots);
@@ -70,6 +70,9 @@ public class ShopTests : GameTest
         Assert.Equal("0 / 2", slots[0].amountText.text);
         Assert.False(slots[1].priceText.gameObject.activeSelf);
         Assert.Same(slots[1].SoldOutSprite, slots[1].priceImage.sprite);
+        // A card the player does not own yet shows as locked.
+        Assert.Equal("未解鎖", slots[2].amountText.text);
+        Assert.Equal("White", slots[2].rarityImage.sprite.name);
         Assert.Equal("1小時2分鐘後更新", shop.RefreshTimeText.text);
         Assert.Empty(Calls("reqUpdateCardShop"));
 

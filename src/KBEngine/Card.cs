@@ -113,10 +113,12 @@ namespace KBEngine
 		public Cost upgradeCost{
 			get{
 				Cost ret = null;
+				Dictionary<byte,Cost> levels;
 				// Looks up the next level; at the top level for the rarity, or for a rarity with
 				// no table such as Gold, the key is missing and null comes back. Throws if level
 				// is 255.
-				cost[resource.Rarity].TryGetValue(Convert.ToByte(level + 1),out ret);
+				if (cost.TryGetValue(resource.Rarity, out levels))
+					levels.TryGetValue(Convert.ToByte(level + 1),out ret);
 				return ret;
 			}
 		}

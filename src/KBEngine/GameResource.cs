@@ -156,12 +156,16 @@ namespace KBEngine
         }
 
         /// <summary>
-        /// Delegates to the overloaded == only when obj is typed as GameResource at compile time;
-        /// the cast to object used here makes this reference equality.
+        /// Equal as the overloaded == is: same type and id.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return (object)this == obj;
+            return obj is GameResource && this == (GameResource)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return ((int)type << 8) | id;
         }
 
 

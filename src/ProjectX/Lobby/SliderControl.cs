@@ -38,10 +38,11 @@ namespace ProjectX.Lobby
         {
             // The sound plays only on a real page change, but tweens are always reset so a partial
             // drag snaps back.
+            // Out-of-range indices from swipes past the ends clamp to the first or last page.
+            pageIndex = Mathf.Clamp(pageIndex, 0, MaxPage - 1);
             if (CurrentPage != pageIndex)
             {
-                // Out-of-range indices from swipes past the ends clamp to the first or last page.
-                CurrentPage = Mathf.Clamp(pageIndex, 0, MaxPage - 1);
+                CurrentPage = pageIndex;
                 GetComponent<AudioSource>().Play();
             }
 
