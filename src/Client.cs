@@ -41,8 +41,6 @@ public class Client : KBEMain
         KBEngine.Event.registerOut("onVersionNotMatch", this, "onVersionNotMatch");
         KBEngine.Event.registerOut("onScriptVersionNotMatch", this, "onScriptVersionNotMatch");
         KBEngine.Event.registerOut("onLoginBaseappFailed", this, "onLoginBaseappFailed");
-        KBEngine.Event.registerOut("onScriptVersionNotMatch", this, "onScriptVersionNotMatch");
-        KBEngine.Event.registerOut("onLoginBaseappFailed", this, "onLoginBaseappFailed");
     }
 
     public void onConnectionState(bool state)
@@ -169,6 +167,12 @@ public class Client : KBEMain
 
     private void OnSaveGameOpen(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
+        // A save that did not open has nothing to read; the guest account logs in instead.
+        if (status != SavedGameRequestStatus.Success)
+        {
+            GuestSignIn();
+            return;
+        }
         PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(game, (SavedGameRequestStatus readStatus, byte[] databytes) =>
             {
                 if (readStatus == SavedGameRequestStatus.Success)

@@ -17,6 +17,11 @@ public class ReLogin : MonoBehaviour
         KBEngine.Event.registerOut("onLoginSuccessfully", this, "onLoginSuccessfully");
     }
 
+    void OnDestroy()
+    {
+        KBEngine.Event.deregisterOut(this);
+    }
+
     /// <summary>
     /// 连接状态回调
     /// </summary>
