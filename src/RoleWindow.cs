@@ -51,6 +51,8 @@ public class RoleWindow : Window<RoleSelection> {
     /// </summary>
     private void Awake() {
         avatar = KBEngineApp.app.player() as LobbyAvatar;
+        // A material of the icon's own, so the shader SetContent sets leaves other graphics alone.
+        iconImage.material = new Material(Shader.Find("UI/Default"));
         // Runs before the first OnEnable, so the carousel is ordered before the grey materials are
         // applied.
         SetRoleSelection();
@@ -149,8 +151,6 @@ public class RoleWindow : Window<RoleSelection> {
 
         iconImage.sprite = data.Icon;
         if (role != null) {
-            // This sets the shader on the shared material of iconImage, so every graphic using
-            // that material changes with it.
             iconImage.material.shader = Shader.Find("UI/Default");
             var roleData = GameDefination.GameData.Role[data.id];
             var type = roleData.ctype;
