@@ -111,23 +111,23 @@ namespace Tutorial
 
         private void PositionUpdate()
         {
-            Vector3 setupPosition = this.Forward * speed;
+            Vector3 velocity = this.Forward * speed;
 
             // Off-axis velocity pulls back toward the lane: x at 2.2 rounds to 2, giving vx = (2 -
             // 2.2) × 3 = -0.6.
             if (front == 0 || front == 2)
             {
-                setupPosition.x = (NowIsoPosition.x - iso.Position.x) * 3f;
+                velocity.x = (NowIsoPosition.x - iso.Position.x) * 3f;
             }
             else
             {
-                setupPosition.z = (NowIsoPosition.z - iso.Position.z) * 3f;
+                velocity.z = (NowIsoPosition.z - iso.Position.z) * 3f;
             }
 
             // Keeps the rigidbody's own vertical velocity, so falling is not overwritten.
-            setupPosition.y = rigid.Velocity.y;
+            velocity.y = rigid.Velocity.y;
 
-            rigid.Velocity = setupPosition;
+            rigid.Velocity = velocity;
         }
 
         void OnIsoCollisionEnter(IsoCollision collision)
