@@ -32,8 +32,8 @@ namespace Tutorial
         void CardModeUpdate()
         {
             // The card is ready 18 s after epTime. The UI counts down the whole seconds left.
-            double oTime = (DateTime.Now - _avatar.epTime).TotalSeconds;
-            double ratio = oTime / 18;
+            double elapsed = (DateTime.Now - _avatar.epTime).TotalSeconds;
+            double ratio = elapsed / 18;
             if (ratio >= 1)
             {
                 // The ready effect plays only once, on the frame the frame sprite turns on.
@@ -54,7 +54,7 @@ namespace Tutorial
                 icon.color = new Color(0.5f, 0.5f, 0.5f, 0.4f);
                 frameSprite.SetActive(false);
                 timeText.gameObject.SetActive(true);
-                timeText.text = Math.Ceiling(18 - oTime).ToString();
+                timeText.text = Math.Ceiling(18 - elapsed).ToString();
                 circleRipple.SetActive(false);
             }
             // The fill goes from 1 at use down to 0 when ready.
