@@ -73,9 +73,9 @@ public class OpennigAnimation : MonoBehaviour {
 
 	private void OnGameStart ()
 	{
-		var txtList = transform.GetComponentsInChildren<Graphic> ();
-		for (int i = 0; i < txtList.Length; i++) {
-			txtList [i].DOFade (0f, 0.3f);
+		var graphics = transform.GetComponentsInChildren<Graphic> ();
+		for (int i = 0; i < graphics.Length; i++) {
+			graphics [i].DOFade (0f, 0.3f);
 		}
 		// Destroyed after the same 0.3 seconds the fades take; OnDisable then turns the blur off.
 		Destroy (this.gameObject, 0.3f);
