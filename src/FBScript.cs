@@ -69,8 +69,8 @@ public class FBScript : MonoBehaviour
         }
         else
         {
-            List<string> data = new List<string>{ "public_profile", "user_friends" };
-            FB.LogInWithReadPermissions(data, LoginComplete);
+            List<string> permissions = new List<string>{ "public_profile", "user_friends" };
+            FB.LogInWithReadPermissions(permissions, LoginComplete);
         }
     }
 

@@ -29,8 +29,8 @@ public class Logo : UnityEngine.MonoBehaviour
     {
         if (Screen.height > 1280)
         {
-            var len = Mathf.RoundToInt(1280 * (Screen.width / (Screen.height * 1f)));
-            Screen.SetResolution(len, 1280, true);
+            var width = Mathf.RoundToInt(1280 * (Screen.width / (Screen.height * 1f)));
+            Screen.SetResolution(width, 1280, true);
         }
 
         GameDefination.GameData.Init();
