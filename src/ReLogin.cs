@@ -43,7 +43,7 @@ public class ReLogin : MonoBehaviour
         // For code 20 the raw server data is appended as ASCII text.
         if (failedcode == 20)
         {
-            Message.text = "Login Failed, Error=" + KBEngineApp.app.serverErr(failedcode) + ", " + UTF8Encoding.ASCII.GetString(KBEngineApp.app.serverdatas());
+            Message.text = "Login Failed, Error=" + KBEngineApp.app.serverErr(failedcode) + ", " + Encoding.ASCII.GetString(KBEngineApp.app.serverdatas());
         }
         else
         {
