@@ -78,7 +78,7 @@ public class OpennigAnimation : MonoBehaviour {
 			graphics [i].DOFade (0f, 0.3f);
 		}
 		// Destroyed after the same 0.3 seconds the fades take; OnDisable then turns the blur off.
-		Destroy (this.gameObject, 0.3f);
+		Destroy (gameObject, 0.3f);
 	}
 
 }

@@ -42,7 +42,7 @@ namespace Tutorial
                         iso.Position = new Vector3(0, 0, 3);
                         break;
                     case 3:
-                        this.window.SetStage("Crow");
+                        window.SetStage("Crow");
                         gameObject.SetActive(false);
                         break;
                     default:
