@@ -137,7 +137,7 @@ namespace KBEngine
             var castRange = 1.5f;
             var colliders = IsoPhysics.SphereCastAll(this.NowIsoPosition, castRange, Vector3.up, float.PositiveInfinity, -5, QueryTriggerInteraction.UseGlobal);
 
-            List<int> holderIds = new List<int>();
+            List<int> avatarIds = new List<int>();
 
             for (int i = 0; i < colliders.Length; i++)
             {
@@ -150,14 +150,14 @@ namespace KBEngine
                         {
                             if (maskId != avatarUnit.entity.id && avatarUnit.entity.id != this.entity.HolderId)
                             {
-                                holderIds.Add(avatarUnit.entity.id);
+                                avatarIds.Add(avatarUnit.entity.id);
                             }
                         }
                         break;
                 }
             }
 
-            var result = holderIds.Count >= 1 ? JsonMapper.ToJson(holderIds) : string.Empty;
+            var result = avatarIds.Count >= 1 ? JsonMapper.ToJson(avatarIds) : string.Empty;
             return result;
         }
     }

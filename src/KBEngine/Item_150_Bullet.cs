@@ -32,10 +32,10 @@ namespace KBEngine
             switch (isoCollider.tag)
             {
                 case "GameAvatar":
-                    var caster = isoCollider.GetComponent<GameAvatarUnit>().entity;
-                    if (!entity.IsHolder(caster))
+                    var avatar = isoCollider.GetComponent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(avatar))
                     {
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
                         boomFlag = true;
                     }
                     break;

@@ -66,15 +66,15 @@ namespace KBEngine
             switch (collider.tag)
             {
                 case "GameAvatar":
-                    var caster = collider.GetComponentInParent<GameAvatarUnit>().entity;
-                    if (!entity.IsHolder(caster))
+                    var avatar = collider.GetComponentInParent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(avatar))
                     {
                         var bonus = string.Empty;
                         if (entity.Stage >= 2)
                         {
-                            bonus = GetStage2Bonus(caster.id);
+                            bonus = GetStage2Bonus(avatar.id);
                         }
-                        entity.ReqTriggerEnter(caster, bonus);
+                        entity.ReqTriggerEnter(avatar, bonus);
                     }
                     break;
             }
@@ -105,7 +105,7 @@ namespace KBEngine
         {
             var radius = 1.5f;
             var raycastHits = IsoPhysics.SphereCastAll(NowIsoPosition, radius, Vector3.up, float.PositiveInfinity, -5, QueryTriggerInteraction.UseGlobal);
-            var casterIds = new List<int>();
+            var avatarIds = new List<int>();
             for (var i = 0; i < raycastHits.Length; i++)
             {
                 switch (raycastHits[i].Collider.tag)
@@ -114,12 +114,12 @@ namespace KBEngine
                         var avatar = raycastHits[i].IsoTransform.GetComponent<GameAvatarUnit>();
                         if (avatar != null && maskId != avatar.entity.id && avatar.entity.id != entity.HolderId)
                         {
-                            casterIds.Add(avatar.entity.id);
+                            avatarIds.Add(avatar.entity.id);
                         }
                         break;
                 }
             }
-            return casterIds.Count >= 1 ? JsonMapper.ToJson(casterIds) : string.Empty;
+            return avatarIds.Count >= 1 ? JsonMapper.ToJson(avatarIds) : string.Empty;
         }
     }
 }

@@ -28,11 +28,11 @@ namespace KBEngine
             switch (isoCollider.tag)
             {
                 case "GameAvatar":
-                    var caster = isoCollider.GetComponent<GameAvatarUnit>().entity;
+                    var avatar = isoCollider.GetComponent<GameAvatarUnit>().entity;
                     // The holder never triggers their own item.
-                    if (!entity.IsHolder(caster))
+                    if (!entity.IsHolder(avatar))
                     {
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
                         // The effect only plays when a hit is reported.
                         Effect.Instance.CreateTriggerEffect(this.resource, transform.position);
                     }

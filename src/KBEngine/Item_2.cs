@@ -49,10 +49,10 @@ namespace KBEngine
             switch (collider.tag)
             {
                 case "GameAvatar":
-                    var caster = collider.GetComponent<GameAvatarUnit>().entity;
-                    if (!entity.IsHolder(caster))
+                    var avatar = collider.GetComponent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(avatar))
                     {
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
                     }
                     break;
             }

@@ -29,12 +29,12 @@ namespace KBEngine
             switch (isoCollider.tag)
             {
                 case "GameAvatar":
-                    var caster = isoCollider.GetComponent<GameAvatarUnit>().entity;
+                    var avatar = isoCollider.GetComponent<GameAvatarUnit>().entity;
                     // The holder never triggers this item; others send a request and show the
                     // effect.
-                    if (!entity.IsHolder(caster))
+                    if (!entity.IsHolder(avatar))
                     {
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
                         Effect.Instance.CreateTriggerEffect(this.resource, transform.position);
                     }
                     break;

@@ -73,10 +73,10 @@ namespace KBEngine
             switch (collider.tag)
             {
                 case "GameAvatar":
-                    var caster = collider.GetComponentInParent<GameAvatarUnit>().entity;
-                    if (!entity.IsHolder(caster))
+                    var avatar = collider.GetComponentInParent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(avatar))
                     {
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
 
                         Effect.Instance.CreateTriggerEffect(this.resource, collider.transform.position);
                     }

@@ -33,12 +33,12 @@ namespace KBEngine
             switch (collider.tag)
             {
                 case "GameAvatar":
-                    var caster = collider.GetComponent<GameAvatarUnit>().entity;
-                    if (!entity.IsHolder(caster))
+                    var avatar = collider.GetComponent<GameAvatarUnit>().entity;
+                    if (!entity.IsHolder(avatar))
                     {
                         // Effect is shown before the request; the holder is ignored.
                         Effect.Instance.CreateTriggerEffect(this.resource, transform.position);
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
                     }
                     break;
             }

@@ -27,11 +27,11 @@ namespace KBEngine
             switch (collider.tag)
             {
                 case "GameAvatar":
-                    var caster = collider.GetComponent<GameAvatarUnit>().entity;
+                    var avatar = collider.GetComponent<GameAvatarUnit>().entity;
                     // The holder cannot trigger this item.
-                    if (!entity.IsHolder(caster))
+                    if (!entity.IsHolder(avatar))
                     {
-                        entity.ReqTriggerEnter(caster);
+                        entity.ReqTriggerEnter(avatar);
                     }
                     break;
             }

@@ -47,9 +47,9 @@ namespace KBEngine
             {
                 case "GameAvatar":
                     // Unlike other items, the holder is not excluded here.
-                    var caster = isoCollider.GetComponent<GameAvatarUnit>().entity;
+                    var avatar = isoCollider.GetComponent<GameAvatarUnit>().entity;
 
-                    entity.ReqTriggerEnter(caster);
+                    entity.ReqTriggerEnter(avatar);
                     break;
             }
         }
