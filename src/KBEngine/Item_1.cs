@@ -157,8 +157,7 @@ namespace KBEngine
                 }
             }
 
-            var result = avatarIds.Count >= 1 ? JsonMapper.ToJson(avatarIds) : string.Empty;
-            return result;
+            return avatarIds.Count >= 1 ? JsonMapper.ToJson(avatarIds) : string.Empty;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace KBEngine
             holder = entity.Holder as GameAvatar;
             // Copies the holder's animator, size and scale so it mirrors the holder. When holder
             // is null, anim stays null and Update only moves it.
-            if (holder != null && holder != null)
+            if (holder != null)
             {
                 gameObject.layer = LayerMask.NameToLayer("GameAvatarUnit");
 

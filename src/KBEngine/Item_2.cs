@@ -28,7 +28,7 @@ namespace KBEngine
 
         private void Throw()
         {
-            var temp = GetComponent<IsoTransform>().Position;
+            var startPosition = GetComponent<IsoTransform>().Position;
             // Catches up for time passed since activation at 6 units per second; negative elapsed
             // time is clamped to no offset.
             var elapsed = Math.Max(0, ServerTime.Tick - entity.ActiveTime);
@@ -38,7 +38,7 @@ namespace KBEngine
             DOTween.To(
                 () => iso.Position,
                 x => iso.Position = x,
-                temp + Forward * 6, Convert.ToSingle(Math.Max(0, 1 - elapsed))).SetEase(Ease.Linear).OnComplete(() =>
+                startPosition + Forward * 6, Convert.ToSingle(Math.Max(0, 1 - elapsed))).SetEase(Ease.Linear).OnComplete(() =>
                 {
                     Destroy(gameObject);
                 });
