@@ -96,9 +96,9 @@ namespace KBEngine
             // it.
             entity.ReqTriggerEnter(null, bonus);
 
-            var prefab = Instantiate(resource.Load<GameObject>("Particle"));
-            prefab.transform.position = transform.position;
-            prefab.GetComponent<ParticleSystem>().Play();
+            var particle = Instantiate(resource.Load<GameObject>("Particle"));
+            particle.transform.position = transform.position;
+            particle.GetComponent<ParticleSystem>().Play();
 
             // Deactivated rather than destroyed, so the particle keeps playing on its own object.
             gameObject.SetActive(false);

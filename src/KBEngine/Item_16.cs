@@ -90,9 +90,9 @@ namespace KBEngine
             }
             entity.ReqTriggerEnter(null, bonus);
 
-            var prefab = Instantiate(resource.Load<GameObject>("Particle"));
-            prefab.transform.position = transform.position;
-            prefab.GetComponent<ParticleSystem>().Play();
+            var particle = Instantiate(resource.Load<GameObject>("Particle"));
+            particle.transform.position = transform.position;
+            particle.GetComponent<ParticleSystem>().Play();
 
             // Hidden, not destroyed, so the spawned particle lives on.
             gameObject.SetActive(false);

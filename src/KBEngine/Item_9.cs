@@ -36,21 +36,21 @@ namespace KBEngine
             base.Active();
             // Seconds left until the blast; when none are left no prompt or blast is scheduled
             // here.
-            var prompt = Convert.ToSingle(entity.EnableTime - ServerTime.Tick);
+            var timeLeft = Convert.ToSingle(entity.EnableTime - ServerTime.Tick);
 
-            if (prompt > 0)
+            if (timeLeft > 0)
             {
-                var prefab = Instantiate(resource.Load<GameObject>("SilencePrompt"));
-                prefab.transform.position = transform.position;
-                var clip = prefab.GetComponentInChildren<Animator>();
+                var promptObject = Instantiate(resource.Load<GameObject>("SilencePrompt"));
+                promptObject.transform.position = transform.position;
+                var promptAnimator = promptObject.GetComponentInChildren<Animator>();
                 // Starts the prompt part way so it lines up with the time left; with 1.8 second
                 // lead and 0.6 left, it starts 1.2 seconds in.
-                var normalizedTime = (1.8f - prompt) / clip.GetCurrentAnimatorStateInfo(0).length;
-                clip.Play("ShowPrompt", 0, normalizedTime);
-                Destroy(prefab, (1 - normalizedTime) * clip.GetCurrentAnimatorStateInfo(0).length);
+                var normalizedTime = (1.8f - timeLeft) / promptAnimator.GetCurrentAnimatorStateInfo(0).length;
+                promptAnimator.Play("ShowPrompt", 0, normalizedTime);
+                Destroy(promptObject, (1 - normalizedTime) * promptAnimator.GetCurrentAnimatorStateInfo(0).length);
 
                 //在准备时间结束后爆炸
-                Invoke("Boom", prompt);
+                Invoke("Boom", timeLeft);
             }
         }
 

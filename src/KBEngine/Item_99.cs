@@ -64,9 +64,9 @@ namespace KBEngine
         //爆炸
         private void BoomEffect()
         {
-            var prefab = Instantiate(resource.Load<GameObject>("Particle"));
-            prefab.transform.position = transform.position;
-            prefab.GetComponent<ParticleSystem>().Play();
+            var particle = Instantiate(resource.Load<GameObject>("Particle"));
+            particle.transform.position = transform.position;
+            particle.GetComponent<ParticleSystem>().Play();
 
             gameObject.SetActive(false);
         }
@@ -85,11 +85,11 @@ namespace KBEngine
                         var avatar = raycastHits[i].IsoTransform.GetComponent<GameAvatarUnit>().entity;
                         if (entity.Holder != avatar)
                         {
-                            var otherItem = new JsonData();
-                            otherItem["type"] = 0;
-                            otherItem["id"] = avatar.id;
+                            var avatarHit = new JsonData();
+                            avatarHit["type"] = 0;
+                            avatarHit["id"] = avatar.id;
                             // Reports sent as the holder, with type 0 meaning an avatar id.
-                            entity.ReqTriggerEnter(entity.Holder, otherItem.ToJson());
+                            entity.ReqTriggerEnter(entity.Holder, avatarHit.ToJson());
                         }
                         break;
                     case "Tiles":
