@@ -76,14 +76,14 @@ namespace KBEngine
                             // The tile is crashed locally before the request is sent, so the
                             // client shows it at once without waiting for a reply.
                             tile.Crash();
-                            JsonData result1 = new JsonData();
+                            JsonData tileResult = new JsonData();
                             // Type 2 marks a tile hit. The tile's coordinates are truncated to
                             // ints.
-                            result1["type"] = 2;
-                            result1["id"] = tile.tileContainer.id;
-                            result1["x"] = (int)tile.x;
-                            result1["z"] = (int)tile.z;
-                            avatar.ReqCastSpell(this, result1.ToJson());
+                            tileResult["type"] = 2;
+                            tileResult["id"] = tile.tileContainer.id;
+                            tileResult["x"] = (int)tile.x;
+                            tileResult["z"] = (int)tile.z;
+                            avatar.ReqCastSpell(this, tileResult.ToJson());
                         }
                         break;
                     default:
@@ -165,14 +165,14 @@ namespace KBEngine
                             CrashableTile tile = hits[i].IsoTransform.GetComponent<CrashableTile>();
                             if (tile != null)
                             {
-                                JsonData result1 = new JsonData();
+                                JsonData tileResult = new JsonData();
                                 // Here type 1 means a tile. Coordinates are sent as strings, which
                                 // differs from Spell_4's int fields with type 2.
-                                result1["type"] = 1;
-                                result1["x"] = tile.x.ToString();
-                                result1["z"] = tile.z.ToString();
+                                tileResult["type"] = 1;
+                                tileResult["x"] = tile.x.ToString();
+                                tileResult["z"] = tile.z.ToString();
                                 tile.Crash();
-                                avatar.ReqCastSpell(this, result1.ToJson());
+                                avatar.ReqCastSpell(this, tileResult.ToJson());
                             }
                             break;
                         default:
@@ -208,15 +208,15 @@ namespace KBEngine
 
                 // The blink target is found from the position before the move, so Chop must run
                 // before iso.Position changes.
-                Vector3 vec3 = GetBlinkPosition(avatar.View.Front, 3);
-                Chop(vec3);
-                view.iso.Position = vec3;
+                Vector3 blinkPosition = GetBlinkPosition(avatar.View.Front, 3);
+                Chop(blinkPosition);
+                view.iso.Position = blinkPosition;
                 // Kills any running move tween and resets the sprite offset. Otherwise the old
                 // tween would pull the sprite away from the new position.
                 view.animator.transform.DOKill();
                 view.animator.transform.localPosition = Vector3.zero;
                 // Pushes the new position to the server after the local move.
-                avatar.UpdatePlayer(view.isActive, vec3, view.Front);
+                avatar.UpdatePlayer(view.isActive, blinkPosition, view.Front);
             }
         }
 
@@ -224,8 +224,8 @@ namespace KBEngine
         {
             GameAvatar avatar = Caster as GameAvatar;
             View view = avatar.View;
-            Vector3 targetPosition = position - view.NowIsoPosition;
-            Ray ray = new Ray(view.NowIsoPosition, targetPosition);
+            Vector3 direction = position - view.NowIsoPosition;
+            Ray ray = new Ray(view.NowIsoPosition, direction);
             // Adds 0.5 to the ray length so something standing exactly on the target cell is still
             // hit. With a blink distance of 0, the direction is zero.
             IsoRaycastHit[] hits = Assets.UltimateIsometricToolkit.Scripts.physics.IsoPhysics.RaycastAll(ray, Vector3.Distance(view.NowIsoPosition, position) + 0.5f, -5);
@@ -253,10 +253,10 @@ namespace KBEngine
                         GameAvatar targetAvatar = hits[i].IsoTransform.GetComponent<GameAvatarUnit>().entity;
                         if (Caster != targetAvatar)
                         {
-                            JsonData result1 = new JsonData();
-                            result1["type"] = 0;
-                            result1["id"] = targetAvatar.id;
-                            avatar.ReqCastSpell(this, result1.ToJson());
+                            JsonData avatarResult = new JsonData();
+                            avatarResult["type"] = 0;
+                            avatarResult["id"] = targetAvatar.id;
+                            avatar.ReqCastSpell(this, avatarResult.ToJson());
                         }
                         break;
                     default:
@@ -271,33 +271,33 @@ namespace KBEngine
         /// </summary>
         private Vector3 GetBlinkPosition(int front, int length)
         {
-            Vector3 def = Caster.View.NowIsoPosition;
-            Vector3 vec3 = def;
+            Vector3 beginPosition = Caster.View.NowIsoPosition;
+            Vector3 endPosition = beginPosition;
             // The loop includes i = 0, so with length 3 it checks four cells.
             for (int i = length; i >= 0; i--)
             {
                 switch (front)
                 {
                     case 0:
-                        vec3 = def + Vector3.forward * i;
+                        endPosition = beginPosition + Vector3.forward * i;
                         break;
                     case 1:
-                        vec3 = def + Vector3.left * i;
+                        endPosition = beginPosition + Vector3.left * i;
                         break;
                     case 2:
-                        vec3 = def + Vector3.back * i;
+                        endPosition = beginPosition + Vector3.back * i;
                         break;
                     case 3:
-                        vec3 = def + Vector3.right * i;
+                        endPosition = beginPosition + Vector3.right * i;
                         break;
                     default:
                         break;
                 }
-                Vector2 coodinate = new Vector2(vec3.x, vec3.z);
+                Vector2 coodinate = new Vector2(endPosition.x, endPosition.z);
                 if (TilesMap.IsCoodinateWalkable(coodinate) || TilesMap.GetMaxCost(coodinate) == 126)
                     break;
             }
-            return vec3;
+            return endPosition;
         }
     }
 }
