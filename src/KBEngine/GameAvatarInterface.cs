@@ -7,7 +7,7 @@ namespace KBEngine
     /// </summary>
     public abstract class GameAvatarInterface : GameEntity
     {
-		protected SpellBox _spell;
+		protected SpellBox _spellBox;
 
 		protected GameAvatarInterface()
         {
@@ -15,7 +15,7 @@ namespace KBEngine
 
 		public void OnUseSpell(byte key, UnityEngine.Vector3 position)
 		{
-			Event.fireOut ("UseSpell", this._spell, key, position);
+			Event.fireOut ("UseSpell", this._spellBox, key, position);
 		}
 
 		protected internal void ReqCastSpell(Spell spell, string value)
@@ -31,11 +31,11 @@ namespace KBEngine
 			{
 				// The SpellBox is rebuilt when none exists yet or the server sent a new list, and
 				// the new one replaces the old one for "UseSpell".
-				if(this._spell == null || spellInfo != old)
+				if(this._spellBox == null || spellInfo != old)
 				{
-					Event.deregisterOut (this._spell);
-					this._spell = new SpellBox (spellInfo, this);
-					Event.registerOut ("UseSpell", this._spell, "UseSpell");
+					Event.deregisterOut (this._spellBox);
+					this._spellBox = new SpellBox (spellInfo, this);
+					Event.registerOut ("UseSpell", this._spellBox, "UseSpell");
 				}
 			}
 		}
@@ -43,7 +43,7 @@ namespace KBEngine
 		public override void onDestroy()
 		{
 			base.onDestroy ();
-			Event.deregisterOut (this._spell);
+			Event.deregisterOut (this._spellBox);
 		}
     }
 }
