@@ -48,10 +48,10 @@ namespace KBEngine
         /// </summary>
         public void Clear()
         {
-            State[] array = _stateList.ToArray();
-            for (int i = 0; i < array.Length; i++)
+            State[] states = _stateList.ToArray();
+            for (int i = 0; i < states.Length; i++)
             {
-                RemoveState(array[i]);
+                RemoveState(states[i]);
             }
         }
 
@@ -92,17 +92,17 @@ namespace KBEngine
                 State state = null;
                 for (int i = 0; i < _stateList.Count; i++)
                 {
-                    State temp = _stateList[i];
+                    State candidate = _stateList[i];
                     // startTime is matched first. The boxed value must be a double to equal
                     // StartTime, and only the first match is removed.
-                    if (parameter.ContainsKey("startTime") && parameter["startTime"].Equals(temp.StartTime))
+                    if (parameter.ContainsKey("startTime") && parameter["startTime"].Equals(candidate.StartTime))
                     {
-                        state = temp;
+                        state = candidate;
                         break;
                     }
-                    else if (parameter.ContainsKey("tag") && parameter["tag"].Equals(temp.Tag) && !parameter["tag"].Equals(string.Empty))
+                    else if (parameter.ContainsKey("tag") && parameter["tag"].Equals(candidate.Tag) && !parameter["tag"].Equals(string.Empty))
                     {
-                        state = temp;
+                        state = candidate;
                         break;
                     }
                 }
@@ -123,14 +123,14 @@ namespace KBEngine
             lock (_lockObj)
             {
                 // Iterates over a copy because RemoveState changes _stateList.
-                State[] array = _stateList.ToArray();
-                for (int i = 0; i < array.Length; i++)
+                State[] states = _stateList.ToArray();
+                for (int i = 0; i < states.Length; i++)
                 {
                     // Uses a strict comparison, so a state stays for the tick that equals its end
                     // time.
-                    if (array[i].EndTime < now)
+                    if (states[i].EndTime < now)
                     {
-                        RemoveState(array[i]);
+                        RemoveState(states[i]);
                     }
                 }
            }
