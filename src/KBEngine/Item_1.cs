@@ -135,16 +135,16 @@ namespace KBEngine
         string GetStage2Bonus(int maskId = 0)
         {
             var castRange = 1.5f;
-            var colliders = IsoPhysics.SphereCastAll(this.NowIsoPosition, castRange, Vector3.up, float.PositiveInfinity, -5, QueryTriggerInteraction.UseGlobal);
+            var raycastHits = IsoPhysics.SphereCastAll(this.NowIsoPosition, castRange, Vector3.up, float.PositiveInfinity, -5, QueryTriggerInteraction.UseGlobal);
 
             List<int> avatarIds = new List<int>();
 
-            for (int i = 0; i < colliders.Length; i++)
+            for (int i = 0; i < raycastHits.Length; i++)
             {
-                switch (colliders[i].Collider.tag)
+                switch (raycastHits[i].Collider.tag)
                 {
                     case "GameAvatar":
-                        var avatarUnit = colliders[i].IsoTransform.GetComponent<GameAvatarUnit>();
+                        var avatarUnit = raycastHits[i].IsoTransform.GetComponent<GameAvatarUnit>();
 
                         if (avatarUnit != null)
                         {
