@@ -72,8 +72,7 @@ namespace KBEngine
         {
             get
             {
-                var entity = KBEngineApp.app.findEntity(this.GameBarId);
-                return entity as GameBar;
+                return KBEngineApp.app.findEntity(this.GameBarId) as GameBar;
             }
         }
 

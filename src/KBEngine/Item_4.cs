@@ -44,7 +44,7 @@ namespace KBEngine
             anim.transform.localScale = Vector3.one;
             // Borrows the holder's animator, size and scale so it looks like the holder.
             anim.runtimeAnimatorController = holder.View.resource.Anim;
-            anim.SetFloat("rotation", Convert.ToSingle(entity.Front));
+            anim.SetFloat("rotation", entity.Front);
 
             iso.Size = holder.View.iso.Size;
             spriteRenderer.GetComponent<Transform>().localScale = holder.View.spriteRenderer.GetComponent<Transform>().localScale;
