@@ -97,12 +97,12 @@ public class RoleWindow : Window<RoleSelection> {
         // Must be active before the child search, because GetComponentsInChildren skips inactive
         // objects.
         gameObject.SetActive(true);
-        var noFadeGraphics = GetComponentsInChildren<Graphic>().Except(noNeedToFadeGraphics).ToArray();
-        for (int i = 0; i < noFadeGraphics.Length; i++) {
-            noFadeGraphics[i].DOKill();
+        var fadeGraphics = GetComponentsInChildren<Graphic>().Except(noNeedToFadeGraphics).ToArray();
+        for (int i = 0; i < fadeGraphics.Length; i++) {
+            fadeGraphics[i].DOKill();
             // From() fades each graphic in from 0 to its current alpha, so the scene's alphas act
             // as the targets.
-            noFadeGraphics[i].DOFade(0, fadeTime).From();
+            fadeGraphics[i].DOFade(0, fadeTime).From();
         }
     }
 
@@ -128,14 +128,14 @@ public class RoleWindow : Window<RoleSelection> {
         // Each graphic fades to 0 and then snaps back to its own alpha right away, so the next
         // open starts from it. EndClose runs once all fades are done.
         var seq = DOTween.Sequence();
-        var noFadeGraphics = GetComponentsInChildren<Graphic>().Except(noNeedToFadeGraphics).ToArray();
-        for (int i = 0; i < noFadeGraphics.Length; i++) {
-            noFadeGraphics[i].DOKill();
-            var alpha = noFadeGraphics[i].color.a;
-            var sup = DOTween.Sequence()
-                .Append(noFadeGraphics[i].DOFade(0, fadeTime))
-                .Append(noFadeGraphics[i].DOFade(alpha, 0));
-            seq.Join(sup);
+        var fadeGraphics = GetComponentsInChildren<Graphic>().Except(noNeedToFadeGraphics).ToArray();
+        for (int i = 0; i < fadeGraphics.Length; i++) {
+            fadeGraphics[i].DOKill();
+            var alpha = fadeGraphics[i].color.a;
+            var fadeOutAndBack = DOTween.Sequence()
+                .Append(fadeGraphics[i].DOFade(0, fadeTime))
+                .Append(fadeGraphics[i].DOFade(alpha, 0));
+            seq.Join(fadeOutAndBack);
         }
         seq.OnComplete(EndClose);
     }
@@ -153,9 +153,7 @@ public class RoleWindow : Window<RoleSelection> {
         if (role != null) {
             iconImage.material.shader = Shader.Find("UI/Default");
             var roleData = GameDefination.GameData.Role[data.id];
-            var type = roleData.ctype;
-            var card = roleData.cid;
-            var cardData = GameDefination.GameData.GetCardData(type, card);
+            var cardData = GameDefination.GameData.GetCardData(roleData.ctype, roleData.cid);
             speedText.text = roleData.speed.ToString();
             toughnessText.text = roleData.toughness.ToString();
             // The cooldown is the card's epCost formula at level 1. Every "lv" is replaced with 1,
@@ -229,7 +227,7 @@ public class RoleWindow : Window<RoleSelection> {
         for (int i = 0; i < RoleSelections.Length; i++) {
             // Alpha falls by 0.3 for each step away from the centre: 1, 0.7, 0.4, 0.1, then 0 from
             // four steps out.
-            var alpha = Mathf.Clamp01(1 - Mathf.Abs(index - i) * 0.3f) / 1f;
+            var alpha = Mathf.Clamp01(1 - Mathf.Abs(index - i) * 0.3f);
             RoleSelections[i].RoleImage.DOKill();
             RoleSelections[i].RoleImage.DOFade(alpha, 0.2f);
             RoleSelections[i].transform.DOKill();
