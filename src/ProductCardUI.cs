@@ -36,9 +36,9 @@ public class ProductCardUI : ProductUI
             SetShopItem(shopItem, index);
     }
 
-    private void RefreshCardEvent(Card KBCard)
+    private void RefreshCardEvent(Card card)
     {
-        if(this.KBCard == KBCard)
+        if(this.KBCard == card)
             RefreshCard();
     }
 
@@ -99,14 +99,14 @@ public class ProductCardUI : ProductUI
         {
             for (int i = 0; i < shopItem.requires.Length; i++)
             {
-                var KBRequires = shopItem.requires[i];
+                var require = shopItem.requires[i];
                 // Only card-type requirements are checked against the player's cards; other
                 // requirement types are not checked here.
-                if (KBRequires.requireResource.type == GameResource.Type.Spell
-                    || KBRequires.requireResource.type == GameResource.Type.Item)
+                if (require.requireResource.type == GameResource.Type.Spell
+                    || require.requireResource.type == GameResource.Type.Item)
                 {
-                    var KBCard = lobbyAvatar.Cards.Find(card => card.resource == KBRequires.requireResource);
-                    if (KBCard == null || KBCard.amount < KBRequires.requireAmount)
+                    var ownedCard = lobbyAvatar.Cards.Find(card => card.resource == require.requireResource);
+                    if (ownedCard == null || ownedCard.amount < require.requireAmount)
                     {
                         isEnough = false;
                     }
@@ -138,8 +138,8 @@ public class ProductCardUI : ProductUI
         else if (this.KBCard.upgradeCost != null)
         {
             // Progress towards the next upgrade, e.g. 6 owned of 10 needed gives a fill of 0.6.
-            amountImage.fillAmount = (float)this.KBCard.amount / (float)this.KBCard.upgradeCost.amount;
-            amountText.text = (float)this.KBCard.amount + " / " + this.KBCard.upgradeCost.amount;
+            amountImage.fillAmount = (float)this.KBCard.amount / this.KBCard.upgradeCost.amount;
+            amountText.text = this.KBCard.amount + " / " + this.KBCard.upgradeCost.amount;
         }
         else
         {
