@@ -3,7 +3,6 @@ using DG.Tweening;
 using KBEngine;
 using UnityEngine;
 using UnityEngine.UI;
-using Win = UnityEngine.Object;
 
 public class CardWindow : Window<Card>
 {
@@ -135,7 +134,7 @@ public class CardWindow : Window<Card>
         var props = cardAttr.GetType().GetProperties();
         // Every public property of CardAttribute becomes one row unless its value prints as "0",
         // so zero-valued stats are hidden.
-        for (int i = 0, badPropAmount = 0; i < props.Length; i++)
+        for (int i = 0, shownPropAmount = 0; i < props.Length; i++)
         {
             string propName = props[i].Name;
 
@@ -148,7 +147,7 @@ public class CardWindow : Window<Card>
                 attr.nameText.text = AttrNameTerms[propName];
                 attr.valueText.text = string.Format(AttrValueTerms[propName], propValue);
 
-                badPropAmount++;
+                shownPropAmount++;
             }
         }
     }
