@@ -38,8 +38,7 @@ public class Reward
 						// and upgrade target; with no match these stay 0.
 						if (card.resource == resource)
 						{
-							var newResourceCost = card.upgradeCost;
-							if (newResourceCost != null)
+							if (card.upgradeCost != null)
 								maxAmount = card.upgradeCost.amount;
 							oldAmount = card.amount;
 							level = card.level;
