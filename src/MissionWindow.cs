@@ -110,9 +110,9 @@ public class MissionWindow : Window<Mission[]>
 	}
 
 
-	protected override void SetContent(Mission[] obj)
+	protected override void SetContent(Mission[] missions)
 	{
-		AddMissionUnits(obj);
+		AddMissionUnits(missions);
 	}
 
 	private void AddMissionUnits(Mission[] missions)
