@@ -13,21 +13,21 @@ public class RoleBuyWindow : Window<ProductRoleUI>
 	[SerializeField] private Text sizeText;
 	[SerializeField] private Button buyButton;
 
-	protected override void SetContent(ProductRoleUI obj)
+	protected override void SetContent(ProductRoleUI productUI)
 	{
-		var roleData = GameDefination.GameData.Role[obj.index];
+		var roleData = GameDefination.GameData.Role[productUI.index];
 		var cardData = GameDefination.GameData.GetCardData(roleData.ctype, roleData.cid);
 		var cardAttribute = new CardAttribute(1, cardData);
 
 		// Listeners pile up if SetContent runs more than once on this instance, and then one click
 		// fires Transaction that many times.
-		buyButton.onClick.AddListener(obj.Transaction);
-		buyButton.image.sprite = obj.priceImage.sprite;
-		roleImage.sprite = obj.imageIcon.sprite;
+		buyButton.onClick.AddListener(productUI.Transaction);
+		buyButton.image.sprite = productUI.priceImage.sprite;
+		roleImage.sprite = productUI.imageIcon.sprite;
 		// Mirrors the product card, so the price text stays hidden when the card's own price text
 		// is hidden.
-		priceText.gameObject.SetActive(obj.priceText.IsActive());
-		priceText.text = obj.priceText.text;
+		priceText.gameObject.SetActive(productUI.priceText.IsActive());
+		priceText.text = productUI.priceText.text;
 		nameText.text = roleData.name;
 		speedText.text = roleData.speed.ToString();
 		toughnessText.text = roleData.toughness.ToString();
