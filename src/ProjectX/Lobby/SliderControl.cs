@@ -116,8 +116,8 @@ namespace ProjectX.Lobby
             {
                 // A fast last movement or a drag under 0.3 s flips one page; otherwise it snaps to
                 // the nearest page.
-                bool swip2page = (Mathf.Abs(eventData.delta.x) > 5f || Time.time - pressTime < 0.3f);
-                if (swip2page)
+                bool isSwipe = (Mathf.Abs(eventData.delta.x) > 5f || Time.time - pressTime < 0.3f);
+                if (isSwipe)
                 {
                     // A rightward swipe goes to the previous page.
                     int move = eventData.delta.x > 0 ? 1 : -1;
