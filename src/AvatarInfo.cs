@@ -57,13 +57,13 @@ public class AvatarInfo : MonoBehaviour {
 	public void SetCoin(uint coin)
 	{
 		// Counts up from the number already shown, so the label must always hold an integer.
-		int oValue = int.Parse(CoinAmount.text);
-		int tValue = System.Convert.ToInt32(coin);
+		int shownCoin = int.Parse(CoinAmount.text);
+		int targetCoin = System.Convert.ToInt32(coin);
 		// 0.05 s per coin, capped at 0.5 s: going from 100 to 104 takes 0.2 s, and any change of
 		// 10 or more takes 0.5 s.
-		float duration = Mathf.Clamp(Mathf.Abs(tValue - oValue) * 0.05f, 0, 0.5F);
+		float duration = Mathf.Clamp(Mathf.Abs(targetCoin - shownCoin) * 0.05f, 0, 0.5F);
 		// An earlier count still running stops, so the last amount is the one left shown.
 		CoinAmount.DOKill();
-		DOTween.To(() => oValue, x => CoinAmount.text = x.ToString(), tValue, duration).SetEase(Ease.Linear).SetTarget(CoinAmount);
+		DOTween.To(() => shownCoin, x => CoinAmount.text = x.ToString(), targetCoin, duration).SetEase(Ease.Linear).SetTarget(CoinAmount);
 	}
 }
