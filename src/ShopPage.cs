@@ -104,9 +104,9 @@ public class ShopPage : LobbyPage
         {
             // Random duration and delay per product stagger the pop-in, each ending at full scale
             // by 0.65 s.
-            var t = Random.Range(0.2f, 0.4f);
-            var d = Random.Range(0f, 0.25f);
-            KBProducts[i].transform.DOScale(1, t).SetDelay(d).SetEase(Ease.OutBack);
+            var duration = Random.Range(0.2f, 0.4f);
+            var delay = Random.Range(0f, 0.25f);
+            KBProducts[i].transform.DOScale(1, duration).SetDelay(delay).SetEase(Ease.OutBack);
         }
     }
 }
