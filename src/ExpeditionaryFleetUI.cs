@@ -84,12 +84,12 @@ public class ExpeditionaryFleetUI : MonoBehaviour, IPointerClickHandler {
         Fleet fleet = MerchantFleet;
         if (DeltaTime > 0)
         {
-            TimeSpan TimeSpan = TimeSpan.FromSeconds(DeltaTime);
+            TimeSpan timeLeft = TimeSpan.FromSeconds(DeltaTime);
 
-            string day = TimeSpan.Days >= 1 ? string.Format("{0:D1}天", TimeSpan.Days) : string.Empty;
-            string hours = TimeSpan.Hours >= 1 ? string.Format("{0:D1}小時", TimeSpan.Hours) : string.Empty;
-            string minutes = TimeSpan.Minutes >= 1 ? string.Format("{0:D1}分鐘", TimeSpan.Minutes) : string.Empty;            
-            string seconds = string.Format("{0:D1}秒", TimeSpan.Seconds);
+            string day = timeLeft.Days >= 1 ? string.Format("{0:D1}天", timeLeft.Days) : string.Empty;
+            string hours = timeLeft.Hours >= 1 ? string.Format("{0:D1}小時", timeLeft.Hours) : string.Empty;
+            string minutes = timeLeft.Minutes >= 1 ? string.Format("{0:D1}分鐘", timeLeft.Minutes) : string.Empty;            
+            string seconds = string.Format("{0:D1}秒", timeLeft.Seconds);
 
             var times = new string[] { day, hours, minutes, seconds };
             // Drops leading empty units, so only the two largest non-zero units show, e.g. 1 day 3
