@@ -51,9 +51,9 @@ public class RankingPage : LobbyPage
     {
         // Destroy is deferred to the end of the frame, so the old units are detached to keep them
         // out of OrderUnitsSibling in the same call.
-        foreach(Transform ts in unitParent)
+        foreach(Transform unit in unitParent)
         {
-            Destroy(ts.gameObject);
+            Destroy(unit.gameObject);
         }
         unitParent.DetachChildren();
     }
@@ -128,8 +128,8 @@ public class RankingPage : LobbyPage
                 JsonData total = JsonMapper.ToObject<JsonData>(result.RawResult);
                 // Only the friend ids are forwarded; the server replies through the
                 // "OnGetFbidList" event.
-                JsonData[] friend = JsonMapper.ToObject<JsonData[]>(total["friends"]["data"].ToJson());
-                var friendlist = friend.Select(item => (object)item["id"].ToString()).ToList();
+                JsonData[] friends = JsonMapper.ToObject<JsonData[]>(total["friends"]["data"].ToJson());
+                var friendlist = friends.Select(item => (object)item["id"].ToString()).ToList();
                 lobbyAvatar.ReqGetFbidList(friendlist);
             }
             else
