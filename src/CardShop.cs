@@ -58,13 +58,13 @@ public class CardShop : MonoBehaviour
         {
             if (DeltaTime > 0)
             {
-                var s = TimeSpan.FromSeconds(DeltaTime);
-                string d = (s.Days >= 1) ? string.Format("{0:D1}天", s.Days) : string.Empty;
-                string h = (s.Hours >= 1) ? string.Format("{0:D1}小時", s.Hours) : string.Empty;
-                string m = (s.Minutes >= 1) ? string.Format("{0:D1}分鐘", s.Minutes) : string.Empty;
-                string sd = string.Format("{0:D1}秒", s.Seconds);
+                var timeLeft = TimeSpan.FromSeconds(DeltaTime);
+                string day = (timeLeft.Days >= 1) ? string.Format("{0:D1}天", timeLeft.Days) : string.Empty;
+                string hours = (timeLeft.Hours >= 1) ? string.Format("{0:D1}小時", timeLeft.Hours) : string.Empty;
+                string minutes = (timeLeft.Minutes >= 1) ? string.Format("{0:D1}分鐘", timeLeft.Minutes) : string.Empty;
+                string seconds = string.Format("{0:D1}秒", timeLeft.Seconds);
 
-                string[] str = { d, h, m, sd };
+                string[] str = { day, hours, minutes, seconds };
                 // Empty units are dropped so the text shows the two largest units present,
                 // e.g. 3725 seconds gives "1小時2分鐘後更新" and 3605 seconds "1小時5秒後更新".
                 str = str.Where(x => !string.IsNullOrEmpty(x)).ToArray<string>();
