@@ -81,7 +81,6 @@ public class ExpeditionaryFleetUI : MonoBehaviour, IPointerClickHandler {
 
     private void CountdownText()
     {
-        Fleet fleet = MerchantFleet;
         if (DeltaTime > 0)
         {
             TimeSpan timeLeft = TimeSpan.FromSeconds(DeltaTime);
