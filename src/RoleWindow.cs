@@ -146,13 +146,13 @@ public class RoleWindow : Window<RoleSelection> {
     /// </summary>
     protected override void SetContent(RoleSelection selection) {
         CurrentRoleId = selection.roleId;
-        var data = selection.RoleResource;
+        var roleResource = selection.RoleResource;
         Role role = FindRole(CurrentRoleId);
 
-        iconImage.sprite = data.Icon;
+        iconImage.sprite = roleResource.Icon;
         if (role != null) {
             iconImage.material.shader = Shader.Find("UI/Default");
-            var roleData = GameDefination.GameData.Role[data.id];
+            var roleData = GameDefination.GameData.Role[roleResource.id];
             var cardData = GameDefination.GameData.GetCardData(roleData.ctype, roleData.cid);
             speedText.text = roleData.speed.ToString();
             toughnessText.text = roleData.toughness.ToString();
@@ -171,12 +171,12 @@ public class RoleWindow : Window<RoleSelection> {
             cooldownText.text = "??";
             goButton.gameObject.SetActive(false);
         }
-        nameText.text = data.Name;
-        roleInfoText.text = data.Info;
+        nameText.text = roleResource.Name;
+        roleInfoText.text = roleResource.Info;
         // Free and owned are checked apart: a free role shows the free badge but can still read as
         // not owned.
-        freeImage.gameObject.SetActive(avatar.FreeRoles.Any(r => r.resource.id == data.id));
-        freeText.text = avatar.Roles.Any(r => r.resource.id == data.id) ? "已擁有" : "未擁有";
+        freeImage.gameObject.SetActive(avatar.FreeRoles.Any(r => r.resource.id == roleResource.id));
+        freeText.text = avatar.Roles.Any(r => r.resource.id == roleResource.id) ? "已擁有" : "未擁有";
     }
 
     /// <summary>
