@@ -2,7 +2,6 @@ using DG.Tweening;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Game;
 using UnityEngine.UI.Extensions;
 using KBEngine;
 

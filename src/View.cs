@@ -4,7 +4,6 @@ using Assets.UltimateIsometricToolkit.Scripts;
 using Assets.UltimateIsometricToolkit.Scripts.Core;
 using Assets.UltimateIsometricToolkit.Scripts.Core.Sorting;
 using KBEngine;
-using FrameServer;
 using Assets.UltimateIsometricToolkit.Scripts.Utils;
 using DG.Tweening;
 

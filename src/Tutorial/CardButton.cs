@@ -3,7 +3,6 @@ using Assets.UltimateIsometricToolkit.Scripts.Utils;
 using UnityEngine.UI;
 using System;
 using UnityEngine.EventSystems;
-using FrameServer;
 using LitJson;
 using DG.Tweening;
 namespace Tutorial
