@@ -1,65 +1,35 @@
 using AStarAlgorithm;
-using System.Linq;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
-public abstract class MoveBehavior<T> : MoveBehavior where T : View
+public abstract class MoveBehavior : MonoBehaviour
 {
-    public T Unit
-    {
-        get; private set;
-    }
+    protected NodeMap nodeMap = new NodeMap();
 
-    protected virtual void Start()
-    {
-        Unit = GetComponent<T>();
-    }
+    protected List<Node> path;
 
-    void Update()
+    protected float pathTimeMax = 0.25f;
+    protected float pathTime;
+    protected float frontTimeMax = 0.2f;
+    protected float frontTime;
+
+    public void SetStrenth(ushort eloPoint)
     {
-        // Paths are recomputed only every pathTimeMax seconds; between recomputes the stored path
-        // is consumed step by step.
-        pathTime += Time.deltaTime;
-        frontTime += Time.deltaTime;
-        if (pathTime > pathTimeMax)
+        if(eloPoint > 500)
         {
-            path = FindPath();
-            pathTime = 0;
+            // Above 500 rating the timers shrink linearly and bottom out at 1500; at 1000
+            // pathTimeMax is 2.4 - 0.667*2.15 ≈ 0.97 and frontTimeMax ≈ 0.3.
+            pathTimeMax = 2.4f - Mathf.Min(1, eloPoint / 1500f) * 2.15f;
+            frontTimeMax = 0.5f - Mathf.Min(1, eloPoint / 1500f) * 0.3f;
         }
-
-        Vector2 nextCoordinate = Unit.NextCoodinate;
-        if (path != null && path.Count != 0)
+        else
         {
-            // Once the unit stands on the head node it is dropped and the unit keeps its own
-            // NextCoodinate for this frame.
-            if (Unit.NowCoodinate == path.First().coordinate)
-            {
-                nextCoordinate = Unit.NextCoodinate;
-                path.Remove(path.First());
-            }
-            else
-            {
-                nextCoordinate = path.First().coordinate;
-            }
-        }
-
-        byte front = TilesMap.GetFront(Unit.NowCoodinate, nextCoordinate);
-
-        FrontHandle(front);
-    }
-
-    protected virtual void FrontHandle(byte front)
-    {
-        if (frontTime > frontTimeMax)
-        {
-            // Only a real direction change restarts the timer, so repeats of the same direction
-            // still get sent every frame after the delay.
-            if (front != Unit.Front)
-            {
-                frontTime = 0;
-            }
-
-            ChangeFront(front);
+            pathTimeMax = 2.4f;
+            frontTimeMax = 0.5f;
         }
     }
+
+    protected abstract List<Node> FindPath();
+    protected abstract void ChangeFront(byte front);
 }
