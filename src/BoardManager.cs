@@ -74,7 +74,7 @@ public class BoardManager : MonoBehaviour
             // updates are dropped.
             if (tiles.ElementAtOrDefault(x)?.ElementAtOrDefault(y) != null)
             {
-                tiles[x][y].value = LitJson.JsonMapper.ToObject<LitJson.JsonData>((value as string));
+                tiles[x][y].value = LitJson.JsonMapper.ToObject<LitJson.JsonData>(value);
             }
         }
         catch (Exception e)

@@ -249,7 +249,7 @@ public class Pool
         }
         else
         {
-            instance = (GameObject)GameObject.Instantiate(_prefab);
+            instance = GameObject.Instantiate(_prefab);
             instance.name = _prefab.name;
             instance.transform.SetParent(_parent);
         }

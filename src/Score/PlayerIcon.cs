@@ -48,7 +48,7 @@ namespace Score {
 				Invoke("ShowStart", 3f);
 			}
 			
-			this.transform.localScale = Vector3.zero;
+			transform.localScale = Vector3.zero;
 			transform.DOScale(1, 0.58f).SetEase(Ease.OutElastic).SetDelay(delag);
 		}
 
