@@ -128,9 +128,9 @@ public class CardButton : MonoBehaviour {
 		}
 		
 		// Seconds since the slot was last used; slots are 1-based, hence the minus one.
-		double remainTime = (ServerTime.Tick - (double)_avatar.cardsTimestamp [card.slot - 1]);
+		double elapsedTime = (ServerTime.Tick - (double)_avatar.cardsTimestamp [card.slot - 1]);
 		
-		double percentage = remainTime / card.Attribute.EpCost;
+		double percentage = elapsedTime / card.Attribute.EpCost;
 		// The ready effects and sound run once, when the frame first turns on, not every frame.
 		if (percentage >= 1f) {
 			if (!frameSprite.activeSelf) {
@@ -149,7 +149,7 @@ public class CardButton : MonoBehaviour {
 			timeText.gameObject.SetActive (true);
 			// Rounded up so the last partial second still shows as 1, e.g. cost 5 and 3.2 elapsed
 			// shows 2.
-			var leftTime = Math.Ceiling (card.Attribute.EpCost - remainTime);
+			var leftTime = Math.Ceiling (card.Attribute.EpCost - elapsedTime);
 			timeText.text = leftTime.ToString ();
 			circleRipple.SetActive (false);
 		}

@@ -53,10 +53,10 @@ public class StateEffect : MonoBehaviour
             childs[i].transform.localPosition = quaternion * defaultPosition;
             // Maps the angle to a frame, e.g. -180 with 4 sprites gives index 2. Clamp keeps -360
             // in range.
-            int spritesRatio = Mathf.Clamp(Mathf.RoundToInt((angle[i] / -360) * sprites.Length), 0, sprites.Length - 1);
-            if (childs[i].sprite != sprites[spritesRatio])
+            int spriteIndex = Mathf.Clamp(Mathf.RoundToInt((angle[i] / -360) * sprites.Length), 0, sprites.Length - 1);
+            if (childs[i].sprite != sprites[spriteIndex])
             {
-                childs[i].sprite = sprites[spritesRatio];
+                childs[i].sprite = sprites[spriteIndex];
             }
             if(!childs[i].color.Equals(parentRenderer.color))
             {

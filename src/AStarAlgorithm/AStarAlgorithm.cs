@@ -162,10 +162,10 @@ namespace AStarAlgorithm
         public Node MinCostNode()
         {
             int min = map.Values.Min(n => n.Cost);
-            Node[] minCostPaths = map.Values.Where(n => n.Cost == min).ToArray();
-            int randomMinIndex = UnityEngine.Random.Range(0, minCostPaths.Length);
+            Node[] minCostNodes = map.Values.Where(n => n.Cost == min).ToArray();
+            int randomMinIndex = UnityEngine.Random.Range(0, minCostNodes.Length);
 
-            return minCostPaths[randomMinIndex];
+            return minCostNodes[randomMinIndex];
         }
 
         /// <summary>
