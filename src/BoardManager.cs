@@ -28,34 +28,34 @@ public class BoardManager : MonoBehaviour
         // Rows may differ in length; each row gets its own array.
         tiles = new Tiles[grid.Count][];
 
-        Dictionary<string, object> gt = null;
+        Dictionary<string, object> tileData = null;
 
         Dictionary<Vector2, int> board2D = new Dictionary<Vector2, int>();
         for (byte row = 0; row < grid.Count; row++)
         {
-            var gc = grid[row] as List<object>;
-            tiles[row] = new Tiles[gc.Count];
-            for (byte index = 0; index < gc.Count; index++)
+            var rowData = grid[row] as List<object>;
+            tiles[row] = new Tiles[rowData.Count];
+            for (byte index = 0; index < rowData.Count; index++)
             {
-                gt = gc[index] as Dictionary<string, object>;
-                int tid = Convert.ToInt32(gt["id"]);
-                GameObject gameObject = Instantiate(tilesPrefab);
+                tileData = rowData[index] as Dictionary<string, object>;
+                int tid = Convert.ToInt32(tileData["id"]);
+                GameObject tileObject = Instantiate(tilesPrefab);
 
                 // Every tile id goes into the path map, even ids without a matching Tiles_ class.
                 board2D.Add(new Vector2(row, index), tid);
 
                 // Tile behaviour is looked up by name, so id 5 needs a type called
                 // KBEngine.Tiles_5; otherwise the slot stays null.
-                Type _tiles = Type.GetType("KBEngine.Tiles_" + tid);
-                if (_tiles != null)
+                Type tileType = Type.GetType("KBEngine.Tiles_" + tid);
+                if (tileType != null)
                 {
-                    var t = gameObject.AddComponent(_tiles) as Tiles;
+                    var t = tileObject.AddComponent(tileType) as Tiles;
                     t.tid = Convert.ToByte(tid);
                     t.resource = new KBEngine.GameResource(KBEngine.GameResource.Type.Tiles, t.tid);
                     t.x = row;
                     t.z = index;
                     t.iso.Position = new Vector3(row, 0, index);
-                    t.value = LitJson.JsonMapper.ToObject<LitJson.JsonData>(gt["value"].ToString());
+                    t.value = LitJson.JsonMapper.ToObject<LitJson.JsonData>(tileData["value"].ToString());
                     t.tileContainer = board;
                     tiles[row][index] = t;
                 }
