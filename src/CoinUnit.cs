@@ -23,8 +23,8 @@ public class CoinUnit : View<KBEngine.Coin>
 
         if (entity.Type == KBEngine.Coin.EType.Crown)
         {
-            Animator a = gameObject.AddComponent<Animator>();
-            a.runtimeAnimatorController = resource.Anim;
+            Animator crownAnimator = gameObject.AddComponent<Animator>();
+            crownAnimator.runtimeAnimatorController = resource.Anim;
 
             gameObject.name = "OreUnit";
             gameObject.AddComponent<OffScreenIndicator>();

@@ -190,9 +190,9 @@ public class Effect : MonoBehaviour
 
     public void CreateClound(Vector3 position)
     {
-        var objects = _cloundPool.CreateObject(position);
-        objects.GetComponent<ParticleSystem>().Play();
-        StartCoroutine(DelayReclaim(objects, _cloundPool, objects.GetComponent<ParticleSystem>().main.duration));
+        var cloudObject = _cloundPool.CreateObject(position);
+        cloudObject.GetComponent<ParticleSystem>().Play();
+        StartCoroutine(DelayReclaim(cloudObject, _cloundPool, cloudObject.GetComponent<ParticleSystem>().main.duration));
     }
 
     public void CreateAudio(AudioClip clip, Vector3 position)
@@ -202,12 +202,12 @@ public class Effect : MonoBehaviour
 
     public void CreateAudio(AudioClip clip,float volume,Vector3 position)
     {
-        var objects = _audioPool.CreateObject(position);
-        var audio = objects.GetComponent<AudioSource>();
+        var audioObject = _audioPool.CreateObject(position);
+        var audio = audioObject.GetComponent<AudioSource>();
         audio.clip = clip;
         audio.volume = volume;
         audio.Play();
-        StartCoroutine(DelayReclaim(objects, _audioPool, audio.clip.length));
+        StartCoroutine(DelayReclaim(audioObject, _audioPool, audio.clip.length));
     }
 
     public IEnumerator DelayReclaim(GameObject gameObject, Pool pool, float delay)

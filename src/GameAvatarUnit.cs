@@ -297,11 +297,11 @@ public class GameAvatarUnit : View<KBEngine.GameAvatar>
         {
             targetAlpha = alpha;
             // Fading out takes 0.5 s; becoming visible is instant.
-            float time = entity.attrContainer.IsInvisible ? 0.5f : 0f;
+            float fadeTime = entity.attrContainer.IsInvisible ? 0.5f : 0f;
             Self.DOKill();
-            Self.DOFade(targetAlpha, time);
+            Self.DOFade(targetAlpha, fadeTime);
             canvasGroup.DOKill();
-            canvasGroup.DOFade(targetAlpha, time);
+            canvasGroup.DOFade(targetAlpha, fadeTime);
             var main = walkParticle.main;
             main.startColor = new Color(1, 1, 1, alpha);
         }
@@ -431,12 +431,12 @@ public class GameAvatarUnit : View<KBEngine.GameAvatar>
     {
         if (collider.CompareTag("GameAvatarTrigger"))
         {
-            GameAvatar gameavatar = collider.GetComponentInParent<GameAvatarUnit>().entity;
+            GameAvatar otherAvatar = collider.GetComponentInParent<GameAvatarUnit>().entity;
             // Only the treasure holder starts a take on a non-holder, so each contact produces one
             // request.
-            if (entity.hasTreasure && !gameavatar.hasTreasure)
+            if (entity.hasTreasure && !otherAvatar.hasTreasure)
             {
-                entity.ReqDeprivation(gameavatar);
+                entity.ReqDeprivation(otherAvatar);
             }
         }
     }
