@@ -139,8 +139,7 @@ public class BotMoveBehavior : MoveBehavior<GameAvatarUnit>
     {
         nodeMap.FetchTileMap();
         Node someWhere = nodeMap.MinCostNode();
-        List<Node> path = nodeMap.FindPath(Unit.NowCoodinate, someWhere.coordinate);
-        return path;
+        return nodeMap.FindPath(Unit.NowCoodinate, someWhere.coordinate);
     }
 
     #endregion "Path Finding"

@@ -248,8 +248,7 @@ namespace AStarAlgorithm
 
         private Node GetNode(int x, int y)
         {
-            Vector2 nodeCoordinate = new Vector2(x, y);
-            return GetNode(nodeCoordinate);
+            return GetNode(new Vector2(x, y));
         }
 
         /// <summary>
