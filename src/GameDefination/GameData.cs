@@ -39,32 +39,32 @@ namespace GameDefination
         /// </summary>
         public static void Init()
         {
-            foreach (CardData i in GameDataMapper.Card)
+            foreach (CardData card in GameDataMapper.Card)
             {
-                switch (i.type)
+                switch (card.type)
                 {
                     case 0:
-                        Item.Add(i.tid, i); break;
+                        Item.Add(card.tid, card); break;
                     case 1:
-                        Spell.Add(i.tid, i); break;
+                        Spell.Add(card.tid, card); break;
                 }
             }
 
-            foreach (RoleData i in GameDataMapper.Role)
+            foreach (RoleData role in GameDataMapper.Role)
             {
                 // Role tids are stored as strings in JSON and parsed here; a non-numeric tid
                 // throws FormatException.
-                Role.Add(int.Parse(i.tid), i);
+                Role.Add(int.Parse(role.tid), role);
             }
 
-            foreach (CardUseCondition i in GameDataMapper.CardUseCondition)
+            foreach (CardUseCondition condition in GameDataMapper.CardUseCondition)
             {
-                switch (i.type)
+                switch (condition.type)
                 {
                     case 0:
-                        ItemUseCondition.Add(i.tid, i); break;
+                        ItemUseCondition.Add(condition.tid, condition); break;
                     case 1:
-                        SpellUseCondition.Add(i.tid, i); break;
+                        SpellUseCondition.Add(condition.tid, condition); break;
                 }
             }
         }
