@@ -5,14 +5,14 @@ public class LobbyPage : MonoBehaviour
 	/// <summary>
 	/// The first OnPageIn calls PageAwake instead of PageIn; later ones call PageIn.
 	/// </summary>
-	private bool isAwake = true;
+	private bool isFirstPageIn = true;
 
 	public void OnPageIn()
 	{
-		if (this.isAwake)
+		if (this.isFirstPageIn)
 		{
 			this.PageAwake();
-			this.isAwake = false;
+			this.isFirstPageIn = false;
 		}
 		else
 		{
