@@ -160,15 +160,15 @@ namespace Lobby
 				{
 					// In a pool-to-slot swap the slot tile is the destination whichever one was
 					// tapped first.
-					CardUI selectedUI = card.CompareTag("Card Slot") ? card : _selectedUI;
-					CardUI targetUI = (card == selectedUI) ? _selectedUI : card;
-					_avatar.ReqUseCard(targetUI.KBCard, selectedUI.KBCard);
+					CardUI slotUI = card.CompareTag("Card Slot") ? card : _selectedUI;
+					CardUI poolUI = (card == slotUI) ? _selectedUI : card;
+					_avatar.ReqUseCard(poolUI.KBCard, slotUI.KBCard);
 
 					// The slot card leaving the deck is marked unassigned locally before the
 					// server confirms.
-					selectedUI.KBCard.slot = 0;
+					slotUI.KBCard.slot = 0;
 
-					cardAgent.CarryCard(targetUI, selectedUI, System.Convert.ToByte(cardSlots.IndexOf(selectedUI) + 1), Normalization);
+					cardAgent.CarryCard(poolUI, slotUI, System.Convert.ToByte(cardSlots.IndexOf(slotUI) + 1), Normalization);
 				}
 			}
 		}
