@@ -123,13 +123,12 @@ namespace Lobby
 			}
 			// Picking a deck slot makes unassigned pool cards shake as swap targets; picking a
 			// pool card leaves them idle so only deck slots shake.
-			CardUI.StateType slotState = selection.CompareTag("Card Slot") ? CardUI.StateType.Shake : CardUI.StateType.None;
-			CardUI.StateType poolState = CardUI.StateType.Using;
+			CardUI.StateType unassignedState = selection.CompareTag("Card Slot") ? CardUI.StateType.Shake : CardUI.StateType.None;
 			for (int i = 0; i < cardPool.Count; i++)
 			{
 				if (cardPool[i].KBCard != null)
 				{
-					cardPool[i].State = (cardPool[i].KBCard.slot == 0) ? slotState : poolState;
+					cardPool[i].State = (cardPool[i].KBCard.slot == 0) ? unassignedState : CardUI.StateType.Using;
 				}
 				else
 				{
