@@ -95,12 +95,12 @@ namespace Lobby
 		{
 			// Both values go through Convert.ToByte, so a CardType or CardId outside 0 to 255
 			// throws OverflowException here rather than being caught below.
-			KBEngine.GameResource info = new KBEngine.GameResource(System.Convert.ToByte(CardType), System.Convert.ToByte(CardId));
+			KBEngine.GameResource resource = new KBEngine.GameResource(System.Convert.ToByte(CardType), System.Convert.ToByte(CardId));
 			try
 			{
-				Icon.sprite = info.Icon;
-				rarity.sprite = info.RarityIcon;
-				type.sprite = info.TypeIcon;
+				Icon.sprite = resource.Icon;
+				rarity.sprite = resource.RarityIcon;
+				type.sprite = resource.TypeIcon;
 			}
 			catch (NullReferenceException e)
 			{
