@@ -130,8 +130,8 @@ namespace Lobby
 			{
 				// Worked example: amount 30 with upgrade cost 50 fills the bar to 0.6 and shows
 				// "30 / 50".
-				this.amountBar.fillAmount = (float)card.amount / (float)card.upgradeCost.amount;
-				this.amountText.text = (float)card.amount + " / " + card.upgradeCost.amount;
+				this.amountBar.fillAmount = (float)card.amount / card.upgradeCost.amount;
+				this.amountText.text = card.amount + " / " + card.upgradeCost.amount;
 			}
 			else
 			{
