@@ -175,14 +175,13 @@ namespace KBEngine
 			List<object> cards = getDefinedProperty ("unlockCards") as List<object>;
 
 			// Rewards here are built without an owning avatar.
-			UnlockCard = (from obj in cards select new Reward (obj as Dictionary<string, object> ,(LobbyAvatar)null)).ToList();
+			UnlockCard = (from obj in cards select new Reward (obj as Dictionary<string, object> ,null)).ToList();
 			Event.fireOut ("set_unlockCards", this);
 		}
 
 		internal void set_mainRole(object old)
 		{
-			var v = (byte)getDefinedProperty ("mainRole");
-			MainRole = new Role(v);
+			MainRole = new Role((byte)getDefinedProperty ("mainRole"));
 			Event.fireOut ("set_mainRole", MainRole);
 		}
 
