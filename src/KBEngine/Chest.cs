@@ -15,13 +15,13 @@ namespace KBEngine
         /// </summary>
         static Dictionary<byte, Chest> _chests = new Dictionary<byte, Chest>()
 		{
-            {Convert.ToByte(1), new Chest(){Id = 1, Name = "免費商船", Frequency = 3, CardAmount = 4, RareRate = 12f, SuperRate = 240f, HasCoin = true}},
-            {Convert.ToByte(2), new Chest(){Id = 2, Name = "小小商船", Frequency = 4, CardAmount = 8, RareRate = 10f, SuperRate = 200f, HasCoin = true}},
-            {Convert.ToByte(3), new Chest(){Id = 3, Name = "中中商船", Frequency = 5, CardAmount = 20, RareRate = 10f, SuperRate = 200f, HasCoin = true}},
-            {Convert.ToByte(4), new Chest(){Id = 4, Name = "大大商船", Frequency = 6, CardAmount = 30, RareRate = 8f, SuperRate = 160f, HasCoin = true}},
-            {Convert.ToByte(5), new Chest(){Id = 5, Name = "小型商船", Frequency = 6, CardAmount = 30, RareRate = 8f, SuperRate = 80f, HasCoin = false}},
-            {Convert.ToByte(6), new Chest(){Id = 6, Name = "中型商船", Frequency = 7, CardAmount = 60, RareRate = 5f,  SuperRate = 30f, HasCoin = false}},
-            {Convert.ToByte(7), new Chest(){Id = 7, Name = "大型商船", Frequency = 8, CardAmount = 120, RareRate = 5f,  SuperRate = 20f, HasCoin = false}},
+            {1, new Chest(){Id = 1, Name = "免費商船", Frequency = 3, CardAmount = 4, RareRate = 12f, SuperRate = 240f, HasCoin = true}},
+            {2, new Chest(){Id = 2, Name = "小小商船", Frequency = 4, CardAmount = 8, RareRate = 10f, SuperRate = 200f, HasCoin = true}},
+            {3, new Chest(){Id = 3, Name = "中中商船", Frequency = 5, CardAmount = 20, RareRate = 10f, SuperRate = 200f, HasCoin = true}},
+            {4, new Chest(){Id = 4, Name = "大大商船", Frequency = 6, CardAmount = 30, RareRate = 8f, SuperRate = 160f, HasCoin = true}},
+            {5, new Chest(){Id = 5, Name = "小型商船", Frequency = 6, CardAmount = 30, RareRate = 8f, SuperRate = 80f, HasCoin = false}},
+            {6, new Chest(){Id = 6, Name = "中型商船", Frequency = 7, CardAmount = 60, RareRate = 5f,  SuperRate = 30f, HasCoin = false}},
+            {7, new Chest(){Id = 7, Name = "大型商船", Frequency = 8, CardAmount = 120, RareRate = 5f,  SuperRate = 20f, HasCoin = false}},
 		};
 
         public Chest()
