@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Anima2D;
 using LitJson;
 
 namespace KBEngine

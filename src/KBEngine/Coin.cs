@@ -1,6 +1,5 @@
 using UnityEngine;
 using KBEngine;
-using Anima2D;
 using LitJson;
 
 namespace KBEngine

@@ -1,4 +1,4 @@
-// Stand-ins for renderer-side assets (plain, no rendering): ProCamera2D, the Standard Assets Blur image effect, UI Extensions' HorizontalScrollSnap and Anima2D; only the members the game's scripts call.
+// Stand-ins for renderer-side assets (plain, no rendering): ProCamera2D, the Standard Assets Blur image effect and UI Extensions' HorizontalScrollSnap; only the members the game's scripts call.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -138,13 +138,5 @@ namespace UnityEngine.UI.Extensions
             CurrentPage = screenIndex;
             OnSelectionChangeEndEvent.Invoke(screenIndex);
         }
-    }
-}
-
-namespace Anima2D
-{
-    // The game's scripts only name this namespace in a using; a namespace without types is not emitted.
-    internal class Anima2DPlaceholder
-    {
     }
 }
