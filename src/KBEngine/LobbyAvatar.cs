@@ -45,9 +45,9 @@ namespace KBEngine
 			}
 		}
 
-		public void ReqChangeFbid(string fbids)
+		public void ReqChangeFbid(string fbid)
 		{
-			baseCall ("reqChangeFbid", fbids);
+			baseCall ("reqChangeFbid", fbid);
 		}
 
 		public void ReqGetFbidList(List<object> fbids)
