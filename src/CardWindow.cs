@@ -134,20 +134,17 @@ public class CardWindow : Window<Card>
         var props = cardAttr.GetType().GetProperties();
         // Every public property of CardAttribute becomes one row unless its value prints as "0",
         // so zero-valued stats are hidden.
-        for (int i = 0, shownPropAmount = 0; i < props.Length; i++)
+        for (int i = 0; i < props.Length; i++)
         {
             string propName = props[i].Name;
 
-            string propValue = cardAttr.GetType()
-              .GetProperty(propName).GetValue(cardAttr, null).ToString();
+            string propValue = props[i].GetValue(cardAttr, null).ToString();
 
             if (propValue != "0")
             {
                 CardWindowAttribute attr = Instantiate(AttributePrefab, AttributePanel, false);
                 attr.nameText.text = AttrNameTerms[propName];
                 attr.valueText.text = string.Format(AttrValueTerms[propName], propValue);
-
-                shownPropAmount++;
             }
         }
     }
